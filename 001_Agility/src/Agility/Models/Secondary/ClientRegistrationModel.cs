@@ -1,0 +1,7 @@
+namespace Agility.Models.Secondary
+{
+    public class ClientRegistrationModel {
+        public string Guid { set; get; }
+        public string Name { set; get; }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using Agility.Utility.Enums;
+using System.Linq;
+
+namespace Agility.Utility
+{
+    public static class QueryBuilderExtensions
+    {
+        /// <summary>
+        /// Matches records whose field holds any dog size belonging to this run size.
+        /// </summary>
+        public static void AddSizeCondition(this QueryBuilder sql, string fieldName, RunSize size)
+        {
+            // Throws KeyNotFoundException for a run size missing from sizeMappings.
+            var runSizes = SizeConfig.sizeMappings[size].Select(p => (int) p);
+
+            sql.Where(BuildSizeCondition(fieldName, runSizes));
+        }
+
+        /// <summary>
+        /// The reverse direction: matches every run size that contains this dog size.
+        /// </summary>
+        public static void AddSizeCondition(this QueryBuilder sql, string fieldName, Size size)
+        {
+            var query = SizeConfig.sizeMappings
+                       .Where(p => p.Value.Contains(size))
+                       .Select(p => (int) p.Key);
+
+            sql.Where(BuildSizeCondition(fieldName, query));
+        }
+
+        private static string BuildSizeCondition(string fieldName, IEnumerable<int> sizes)
+        {
+            var q = sizes.Select(rs => String.Format("{0} == {1}", fieldName, rs));
+
+            // With no sizes this returns an empty string, which Where turns into "()", and that is
+            // not valid SQL.
+            return string.Join(" OR ", q);
+        }
+    }
+}
