@@ -294,7 +294,7 @@ namespace Hooker
             Color identifierBlend = Color.White;
             Color blend = blendBackground;
             Sprite icon = button;
-            if (mItem.status == MENUITEMSTATUS.over)
+            if (mItem.status == MENUITEMSTATUS.Selected)
             {
                 icon = buttonLit;
             }
@@ -344,7 +344,7 @@ namespace Hooker
             Color identifierBlend = Color.White;
             Color blend = blendBackground;
             Sprite icon = button;
-            if (mItem.status == MENUITEMSTATUS.over)
+            if (mItem.status == MENUITEMSTATUS.Selected)
             {
                 icon = buttonLit;
             }
@@ -384,12 +384,12 @@ namespace Hooker
             MenuItem mItem = (MenuItem)sender;
             // The Select sound plays only on the first hovered tick, while Value is still 0. It
             // does not repeat while the cursor stays on the item.
-            if (mItem.status == MENUITEMSTATUS.over && mItem.Value == 0)
+            if (mItem.status == MENUITEMSTATUS.Selected && mItem.Value == 0)
             {
                 AGSound.PlaySoundSimple("Select");
             }
 
-            if (mItem.status == MENUITEMSTATUS.over)
+            if (mItem.status == MENUITEMSTATUS.Selected)
             {
                 mItem.Value += speed;
             }
@@ -475,7 +475,7 @@ namespace Hooker
             Color identifierBlend = Color.White;
             Color blend = blendBackground;
             Sprite icon = button;
-            if (mItem.status == MENUITEMSTATUS.over)
+            if (mItem.status == MENUITEMSTATUS.Selected)
             {
                 icon = buttonLit;
             }
@@ -1057,10 +1057,10 @@ namespace Hooker
                     gameObject = new ObPickupHookshot();
                     break;
                 case 5:
-                    gameObject = new ObBat(ObBat.Variation.blue);
+                    gameObject = new ObBat(0);
                     break;
                 case 6:
-                    gameObject = new ObBat(ObBat.Variation.red);
+                    gameObject = new ObBat(1);
                     break;
                 case 10:
                     gameObject = new ObSlope(0);

@@ -67,7 +67,7 @@ namespace Hooker
         {
             get
             {
-                return COLLISIONMODE.hull;
+                return COLLISIONMODE.box;
             }
             set
             {

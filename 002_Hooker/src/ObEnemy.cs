@@ -33,7 +33,7 @@ namespace Hooker
         {
             DUpdate = Update;
             tangible = true;
-            collisionMode = COLLISIONMODE.hull;
+            collisionMode = COLLISIONMODE.box;
             visible = true;
             deathPath.AddPosition(11, -9, 1.0f);
             deathPath.AddPosition(25, -20, 1.0f);

@@ -23,7 +23,7 @@ namespace Hooker {
         public Sprite sprite { get; set; }
         public bool visible { get; set; }
         public bool tangible { get; set; }
-        public COLLISIONMODE collisionMode { get { return COLLISIONMODE.quadtree_nonstatic; } set { } }
+        public COLLISIONMODE collisionMode { get { return COLLISIONMODE.box; } set { } }
 
         private Vector2 subPosition;
         private int floatTiming;
@@ -43,7 +43,7 @@ namespace Hooker {
                 return;
             }
             sprite = new Sprite("Sprites/hookshot", new Point(8, 8), 8, 8);
-            man.AddAnimation("def", 0.2f, sprite);
+            man.AddAnimation("def", 0.2f, sprite, true);
             tangible = true;
             subPosition = position.ToVector2();
             hitbox = new Rectangle(-8,-8,16,16);
@@ -82,8 +82,8 @@ namespace Hooker {
                 Message.Add("I can use this\nas a Hookshot",175);
                 // Offset by 8 from the centred 16-wide hitbox origin.
                 SplitEmitter se = Room.current.InstanceCreate<SplitEmitter>(position.X + 8, position.Y + 8, GamemanHooker.defaultEffectLayer, "");
-                se.Initialize(GamemanHooker.pixel, Color.White, 3, 4, 1, 20, 10);
-                se.EmitOnce();
+                se.Initialize(GamemanHooker.pixel, Color.White, 3, 4, 1, 20, 10, true);
+                se.EmitOnce(true);
 
                 Kill();
             }

@@ -16,7 +16,7 @@ namespace Hooker
         public Rectangle hitbox { get; set; }
         public bool visible { get; set; }
         public Sprite sprite { get; set; }
-        public COLLISIONMODE collisionMode { get { return COLLISIONMODE.separate; } set { } }
+        public COLLISIONMODE collisionMode { get { return COLLISIONMODE.box; } set { } }
 
         public enum ACTIONSTATE { freeRoam, hook }
         private enum GROUNDSTATE { stand, rise, fall }
@@ -581,9 +581,9 @@ namespace Hooker
         private void EndFall(bool stopFall = true)
         {
             stepEmitter.doFlip = false;
-            stepEmitter.EmitOnce();
+            stepEmitter.EmitOnce(false);
             stepEmitter.doFlip = true;
-            stepEmitter.EmitOnce();
+            stepEmitter.EmitOnce(false);
             if (stopFall)
             {
                 velocity.Y = 0;
@@ -695,7 +695,7 @@ namespace Hooker
             {
                 if (anim == "Move")
                 {
-                    stepEmitter.EmitOnce();
+                    stepEmitter.EmitOnce(false);
                     if (animationManager.frame == 0 || animationManager.frame == 2)
                     {
                         AGSound.PlaySoundSimple("Footstep");

@@ -49,15 +49,15 @@ namespace Hooker {
 		void Create() {
             sprite = staticAnimation;
             animationManager = new AnimationManager();
-            animationManager.AddAnimation("Idle", 1, staticSprite);
-            animationManager.AddAnimation("Animation", 1, staticAnimation);
+            animationManager.AddAnimation("Idle", 1, staticSprite, true);
+            animationManager.AddAnimation("Animation", 1, staticAnimation, true);
 
             emitter = Room.current.InstanceCreate<ParticleEmitterAnimated>(X + 8, Y + 8, -1, "");
             emitter.useParticleLayer = true;
             List<Sprite> sparkles = new List<Sprite>();
             sparkles.Add(GamemanHooker.sparkleStraight);
             sparkles.Add(GamemanHooker.sparkleCross);
-            emitter.Initialize(6, 25, 90, sparkles, 16, 16, 0.2f, false, Color.White);
+            emitter.Initialize(6, 25, 90, sparkles, 16, 16, 0.2f, false, Color.White, false);
 
             emitter.Start();
 

@@ -16,7 +16,7 @@ namespace Hooker {
         public bool hooked { get; set; }
 
         public ObSlope() {
-            collisionMode = COLLISIONMODE.quadtree_static;
+            collisionMode = COLLISIONMODE.box;
             // sprites[0] must already be loaded before any slope is built, since its size is read
             // here.
             sprite = sprites[0];

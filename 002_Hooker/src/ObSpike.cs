@@ -17,7 +17,7 @@ namespace Hooker
         public ObSpike(int type)
         {
             tangible = true;
-            collisionMode = COLLISIONMODE.separate;
+            collisionMode = COLLISIONMODE.box;
 
             visible = true;
 

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -9,7 +8,6 @@ using Talvitia;
 
 namespace Hooker
 {
-#if WINDOWS || XBOX
     public static class Program
     {
         /// <summary>
@@ -24,5 +22,4 @@ namespace Hooker
             }
         }
     }
-#endif
 }

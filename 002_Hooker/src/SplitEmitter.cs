@@ -84,7 +84,7 @@ class SplitEmitter : ParticleEmitterPathed{
 		path.repeatable=false;
 		path.AddPosition(5,0,1f);
 		// Acceleration scales with size, so larger particles slow down faster.
-		base.Initialize(sprite, 0,1f,0f,scale,0, 0 ,0,path,false,false, color,doFade, count,imageMode:AGTalvitia.ImageMode.Index,scaleX:scale,scaleXRange:scaleRange, scaleYRange: 0, speed: speed, acceleration: -0.1f*scale,directionMin:0,directionMax:360);
+		base.Initialize(sprite, 0,1f,0f,scale,0, 0 ,0,path,false,false, color,doFade, count,scaleX:scale,scaleXRange:scaleRange, scaleYRange: 0, speed: speed, acceleration: -0.1f*scale,frequency: 0, scaleY: 1, speedRange: 0, accelerationRange: 0, direction: 0, directionRange: 360);
 		this.shadowLength=shadowLength;
 	}
 }

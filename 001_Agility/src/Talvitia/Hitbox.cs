@@ -1,7 +1,6 @@
 using Talvitia.GameObjectAttributes;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpriteManager;
 using System;
 using System.Collections.Generic;
 

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using Agility.Models.Interfaces;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility;
 using Agility.Utility.Converters;
 using Agility.Utility.Enums;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Agility.Models.Interfaces;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility.Enums;
 using System.Linq;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using System.Linq;
 using Agility.Models;
 using Agility.Models.Computed;
 using System.Data.SQLite;
-using System.Windows;
 using Agility.Network.Relators;
 using Agility.Properties;
 using Agility.Utility;
@@ -546,7 +545,7 @@ namespace Agility.Network
             // standard time.
             query.Select("(Results.Time - {0})*(Results.Time > {0}) as TimePenalty", Convert.ToString(time, CultureInfo.InvariantCulture));
             query.Select("Results.Mistakes*5 + Results.Refusals*5 + (Results.Time - {0})*(Results.Time > {0}) as TotalPenalty", Convert.ToString(time, CultureInfo.InvariantCulture));
-            query.Select("ifnull({0}/Results.Time, 0) as Speed", run.Length);
+            query.Select("ifnull({0}/Results.Time, 0) as Speed", Convert.ToString(run.Length, CultureInfo.InvariantCulture));
             var disqCond = "(Results.Time > {0}) or (Results.Disqualified) or (Results.Refusals >= 3)";
             // Absent entries (time 0) count as disqualified only when includeAbsent is set.
             // Otherwise the last filter drops them.
@@ -703,17 +702,15 @@ namespace Agility.Network
             {
                 var orig = DB.SingleOrDefault<SortModel>("from Sorts where Id == @0", sort.Id);
                 // Moving down shifts the block (orig, new] up by one. Moving up shifts [new, orig)
-                // down by one and then stores new + 1. For example, moving 5 to 2 makes the old
-                // 2,3,4 into 3,4,5 and stores 3 for the moved sort. Sorts are ranked by Value, so
-                // the list comes out consistent anyway.
+                // down by one. For example, moving 5 to 2 makes the old 2,3,4 into 3,4,5 and
+                // stores 2 for the moved sort.
                 if (orig.Value < sort.Value)
                 {
                     DB.Execute("update Sorts set Value = Value - 1 where Value >= @0 and Value <= @1 and RunId == @2", orig.Value, sort.Value, sort.RunId);
                 }
                 else if (orig.Value > sort.Value)
                 {
-                    DB.Execute("update Sorts set Value = Value + 1 where Value > @0 and Value <= @1 and RunId == @2", sort.Value, orig.Value, sort.RunId);
-                    sort.Value++;
+                    DB.Execute("update Sorts set Value = Value + 1 where Value > @0 and Value <= @1 and RunId == @2", sort.Value - 1, orig.Value, sort.RunId);
                 }
                 DB.Save(sort);
                 t.Complete();
@@ -910,6 +907,8 @@ namespace Agility.Network
             query.Join("left join (select * from Results where Results.TeamId = {0}) as R on R.RunId = Sorts.RunId", team.Id);
             query.Where("ifnull(R.Time, 0) == 0");
             query.Where("Sorts.TeamId == {0}", team.Id);
+            // In squad runs TeamId holds a squad Id, which may equal this team's Id.
+            query.Where("Sorts.RunId in (select Id from Runs where Squads == 0)");
             query.Where("ifnull(Sorts.Removed, 0) == 0");
             var sorts = DB.Fetch<SortModel>(query.Build());
             using (var t = DB.GetTransaction())
@@ -1194,7 +1193,7 @@ namespace Agility.Network
                 // Before each new item, any delayed item whose condition has left the window is
                 // placed first. This keeps them as close to their original position as spacing
                 // allows.
-                foreach (var delayedItem in delayed.Where(s => !last.Contains(s.SpacingCondition)).ToList())
+                foreach (var delayedItem in delayed.ToList().Where(s => !last.Contains(s.SpacingCondition)))
                 {
                     delayed.Remove(delayedItem);
                     add(delayedItem);

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Agility.Utility
 {
-    static class Converters
+    namespace Converters
     {
         public class ExtendedBoolStringConverter : TypeConverter
         {
@@ -43,7 +43,7 @@ namespace Agility.Utility
             {
                 if (destinationType == typeof(string))
                 {
-                    return ((long)value).ToString();
+                    return Convert.ToInt64(value).ToString();
                 }
                 return base.ConvertTo(context, culture, value, destinationType);
             }

@@ -74,7 +74,7 @@ namespace Agility.Utility
             }
         }
 
-        public static string GetTemplateKey(Expression<Func<string>> expr)
+        public static string GetTemplateKey(this Expression<Func<string>> expr)
         {
             lock (_templateLock)
             {

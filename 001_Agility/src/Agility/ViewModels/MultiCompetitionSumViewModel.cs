@@ -11,10 +11,7 @@ using System.Windows.Input;
 
 namespace Agility.ViewModels
 {
-    /// <summary>
-    /// Exported as SumsViewModel so it can be composed where that type is requested.
-    /// </summary>
-    [Export(typeof(SumsViewModel))]
+    [Export(typeof(MultiCompetitionSumViewModel))]
     class MultiCompetitionSumViewModel : Caliburn.Micro.Screen, ICloseable
     {
         public override string DisplayName { get => Resources.MultiCompetitionSum; set { } }

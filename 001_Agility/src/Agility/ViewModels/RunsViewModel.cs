@@ -10,7 +10,7 @@ using Agility.Models.Computed;
 using Agility.Models.Interfaces;
 using Agility.Models.Secondary;
 using Agility.Models.Template;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Properties;
 using Agility.Utility;
 using Agility.Utility.Enums;

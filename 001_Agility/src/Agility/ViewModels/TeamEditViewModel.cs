@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Linq;
 using Caliburn.Micro;
 using Agility.Models;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Omu.ValueInjecter;
 
 namespace Agility.ViewModels

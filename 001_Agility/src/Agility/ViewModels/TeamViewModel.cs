@@ -116,6 +116,8 @@ namespace Agility.ViewModels
             }
         }
 
+        public long Paid { get => _team.Paid; set => _team.Paid = value; }
+
         public string Osa
         {
             get => _team.Osa;

@@ -1,7 +1,7 @@
 using Caliburn.Micro;
 using Agility.Models.Computed;
 using Agility.Network.Jobs;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility;
 using Agility.Utility.Enums;
 using Agility.Utility.Messaging;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Agility.Models.Computed;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility.Enums;
 using CsvHelper;
 using CsvHelper.Configuration;

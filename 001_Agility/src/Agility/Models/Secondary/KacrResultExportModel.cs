@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Agility.Models.Computed;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility;
 using Agility.Utility.Enums;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Agility.Models.Computed;
 using Agility.Models.Interfaces;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility;
 using Agility.Utility.Enums;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Properties;
 
 namespace Agility.Models.Template

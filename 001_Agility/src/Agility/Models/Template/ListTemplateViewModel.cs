@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Agility.Models.Computed;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Utility;
 using Agility.Utility.Enums;
 

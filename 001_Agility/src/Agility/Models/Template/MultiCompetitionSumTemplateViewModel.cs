@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Agility.Models.Computed;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 
 namespace Agility.Models.Template
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 
 namespace Agility.Models.Template
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Agility.Models.Computed;
-using Agility.Network.Services;
+using static Agility.Network.Services;
 using Agility.Properties;
 using Agility.Utility;
 

@@ -8,7 +8,7 @@ namespace Agility.Views.StartList
     public partial class SquadStartListView : UserControl
     {
         /// <summary>
-        /// No controls are named here, so convention binding attaches nothing to this view.
+        /// The list and the buttons bind by name to the view model.
         /// </summary>
         public SquadStartListView()
         {

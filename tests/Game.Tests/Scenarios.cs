@@ -1,0 +1,180 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Hooker;
+using Microsoft.Xna.Framework;
+using Talvitia;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Scenarios run by Program in a fresh game process, one a test. Screen points are in the
+    /// 256x192 window: title Start (128,108) and Exit (128,135); pause return (64,108), exit
+    /// (64,135), minus (128,73), plus (221,73), window mode (174,107); confirm Yes (128,108), No (128,135).
+    /// </summary>
+    static class Scenarios
+    {
+        static ObPlayer Player => Room.current?.InstanceGetFirst<ObPlayer>();
+
+        static IEnumerable Seq(params IEnumerable[] parts)
+        {
+            foreach (IEnumerable part in parts)
+                foreach (object o in part)
+                    yield return o;
+        }
+
+        /// <summary>Title to play: the mouse is switched from emulated to direct with M, then Start is clicked.</summary>
+        static IEnumerable Play(Driver d)
+        {
+            return Seq(
+                d.Until(() => GamemanHooker.gameMode == GAMEMODE.title && GamemanHooker.titleMenuManager.current?.Status == MENUSTATUS.Idle, "title menu"),
+                d.Key("m"),
+                d.Click(128, 108),
+                d.Until(() => GamemanHooker.gameMode == GAMEMODE.play && Player != null, "play mode"));
+        }
+
+        static IEnumerable WalkTo(Driver d, int x)
+        {
+            return Player.position.X < x
+                ? d.Hold("d", () => Player.position.X >= x, "walk right to " + x)
+                : d.Hold("a", () => Player.position.X <= x, "walk left to " + x);
+        }
+
+        public static IEnumerator TitleStart(Driver d)
+        {
+            foreach (object o in Play(d)) yield return o;
+            Assert.False(GamemanHooker.titleMenuManager.active);
+        }
+
+        public static IEnumerator TitleExit(Driver d)
+        {
+            foreach (object o in d.Until(() => GamemanHooker.titleMenuManager.current?.Status == MENUSTATUS.Idle, "title menu")) yield return o;
+            foreach (object o in d.Key("m")) yield return o;
+            d.closing = true;
+            foreach (object o in d.Click(128, 135)) yield return o;
+            // Exit closes the game, so the scenario only ends if the click did not.
+            foreach (object o in d.Wait(3)) yield return o;
+            throw new Exception("Exit did not close the game");
+        }
+
+        public static IEnumerator MoveJumpHook(Driver d)
+        {
+            foreach (object o in Play(d)) yield return o;
+            int startY = Player.position.Y;
+            foreach (object o in WalkTo(d, 2368)) yield return o;
+            Assert.True(GamemanHooker.triggers.hook, "hookshot picked up");
+            foreach (object o in d.Hold("space", () => Player.position.Y < startY - 10, "jump")) yield return o;
+            foreach (object o in d.Until(() => Player.position.Y == startY && Player.velocity.Y == 0, "landing")) yield return o;
+            // Aim straight up at the collision tiles 96 px above the floor.
+            Point aim = Player.position - AGTalvitia.talvitia.gameCamera.position - new Point(0, 60);
+            foreach (object o in d.Click(aim.X, aim.Y)) yield return o;
+            foreach (object o in d.Until(() => Player.position.Y < startY - 40, "pulled up by the hook", 3)) yield return o;
+        }
+
+        public static IEnumerator CoinSaveDie(Driver d)
+        {
+            foreach (object o in Play(d)) yield return o;
+            foreach (object o in WalkTo(d, 2408)) yield return o;
+            Assert.Equal(1, GamemanHooker.tempCoins[0]);
+            foreach (object o in d.Until(() => GamemanHooker.coins[0] == 1, "saved")) yield return o;
+            Assert.Equal(new Vector2(2408, 2336), GamemanHooker.respawn);
+            foreach (object o in d.Hold("d", () => Player.respawnt > 0, "death on the spikes")) yield return o;
+            foreach (object o in d.Until(() => Player.respawnt == 0, "respawn")) yield return o;
+            Assert.Equal(new Point(2408, 2336), Player.position);
+            Assert.Equal(1, GamemanHooker.tempCoins[0]);
+        }
+
+        public static IEnumerator Triggers(Driver d)
+        {
+            foreach (object o in Play(d)) yield return o;
+            foreach (object o in WalkTo(d, 2300)) yield return o;
+            Assert.True(ObTextTrigger.triggers[0]);
+            Assert.Equal("bgm", AGSound.currentTrackName);
+            Assert.Equal(GamemanHooker.blendCaveForeground, GamemanHooker.blendForeground);
+            foreach (object o in d.Hold("a", () => Room.GetCurrentIndex() == 1, "teleport to RoomMain")) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.gameMode == GAMEMODE.play, "fade")) yield return o;
+            Assert.Equal("RoomMain", Room.current.name);
+            Assert.InRange(Player.position.X, 2190, 2210);
+        }
+
+        public static IEnumerator PauseMenu(Driver d)
+        {
+            foreach (object o in Play(d)) yield return o;
+            foreach (object o in d.Key("Escape")) yield return o;
+            Assert.Equal(GAMEMODE.pause, GamemanHooker.gameMode);
+            foreach (object o in d.Until(() => GamemanHooker.pauseMenuManager.current.Status == MENUSTATUS.Idle, "pause menu")) yield return o;
+            float volume = AGSound.masterVolume;
+            foreach (object o in d.Click(128, 73)) yield return o;
+            Assert.True(AGSound.masterVolume < volume, "volume down");
+            foreach (object o in d.Click(221, 73)) yield return o;
+            Assert.Equal(volume, AGSound.masterVolume, 3);
+            foreach (object o in d.Click(174, 107)) yield return o;
+            Assert.True(AGTalvitia.talvitia.Window.IsBorderless, "borderless window");
+            foreach (object o in d.Click(174, 107)) yield return o;
+            foreach (object o in d.Click(174, 107)) yield return o;
+            Assert.False(AGTalvitia.talvitia.graphics.IsFullScreen);
+            foreach (object o in d.Click(64, 135)) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.pauseMenuManager.currentName == "Exit" && GamemanHooker.pauseMenuManager.current.Status == MENUSTATUS.Idle, "exit confirm")) yield return o;
+            d.closing = true;
+            foreach (object o in d.Click(128, 108)) yield return o;
+            foreach (object o in d.Wait(3)) yield return o;
+            throw new Exception("Yes did not close the game");
+        }
+
+        /// <summary>Both endings share the way there: hookshot, ten coins in RoomMain, the gate.</summary>
+        static IEnumerable ToRoomMain(Driver d)
+        {
+            return Seq(Play(d), WalkTo(d, 2368), d.Hold("a", () => Room.GetCurrentIndex() == 1, "teleport"),
+                d.Until(() => GamemanHooker.gameMode == GAMEMODE.play, "fade"));
+        }
+
+        static IEnumerable Ending(Driver d, bool good)
+        {
+            return Seq(
+                d.Until(() => GamemanHooker.hasEnded && GamemanHooker.transition < 0, "ending screen", 15),
+                Check(() => Assert.Equal(good, GamemanHooker.doGoodEnd)),
+                d.Key("space"),
+                d.Until(() => GamemanHooker.transition < 0, "closing picture", 5),
+                Check(() => d.closing = true),
+                d.Key("space"),
+                d.Wait(3),
+                Check(() => throw new Exception("the last key did not close the game")));
+        }
+
+        static IEnumerable Check(Action check)
+        {
+            check();
+            yield break;
+        }
+
+        public static IEnumerator BadEnding(Driver d)
+        {
+            foreach (object o in ToRoomMain(d)) yield return o;
+            foreach (object o in WalkTo(d, 2976)) yield return o;
+            Assert.Equal(11, GamemanHooker.tempCoins.Sum());
+            foreach (object o in d.Key("w")) yield return o;
+            foreach (object o in Ending(d, false)) yield return o;
+        }
+
+        public static IEnumerator GoodEnding(Driver d)
+        {
+            foreach (object o in ToRoomMain(d)) yield return o;
+            foreach (object o in WalkTo(d, 2560)) yield return o;
+            // The sleeping bat hangs above the floor at (2592, 2296): hooking it pulls the player
+            // in with charge, which kills it and shows coin 7.
+            foreach (object o in d.Until(() => Player.velocity.X == 0, "stop")) yield return o;
+            Point aim = new Point(2592, 2296) - AGTalvitia.talvitia.gameCamera.position;
+            foreach (object o in d.Click(aim.X, aim.Y)) yield return o;
+            foreach (object o in d.Until(() => !Room.current.InstanceExists<ObBat>(), "bat killed", 5)) yield return o;
+            foreach (object o in d.Until(() => Player.position.Y == 2336, "landing")) yield return o;
+            foreach (object o in d.Hold("d", () => Room.current.name == "RoomMain" && Player.position.Y > 3000, "teleport to the hooded figure", 15)) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.gameMode == GAMEMODE.play, "fade")) yield return o;
+            Assert.Equal(12, GamemanHooker.tempCoins.Sum());
+            Assert.True(GamemanHooker.triggers.discovered);
+            foreach (object o in WalkTo(d, 1372)) yield return o;
+            foreach (object o in d.Key("w")) yield return o;
+            foreach (object o in Ending(d, true)) yield return o;
+        }
+    }
+}
