@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,10 +19,18 @@ namespace Caliburn.Micro
 {
     public static class ViewModelBinder
     {
+        private static readonly ConditionalWeakTable<FrameworkElement, object> BoundTo = new ConditionalWeakTable<FrameworkElement, object>();
+
+        /// <summary>
+        /// A view already bound to this view model (a screen's view shown again) is left as it is.
+        /// </summary>
         public static void Bind(object viewModel, DependencyObject view, object context)
         {
             if (viewModel == null || ReferenceEquals(viewModel, view) || !(view is FrameworkElement root))
                 return;
+            if (BoundTo.TryGetValue(root, out var bound) && ReferenceEquals(bound, viewModel))
+                return;
+            BoundTo.AddOrUpdate(root, viewModel);
 
             root.DataContext = viewModel;
             var viewModelType = viewModel.GetType();
@@ -78,8 +87,11 @@ namespace Caliburn.Micro
             if (routedEvent == null)
                 return false;
 
+            // Only the element's own event counts, not one bubbling up from an element inside it.
             element.AddHandler(routedEvent, new RoutedEventHandler((s, e) =>
             {
+                if (!ReferenceEquals(e.OriginalSource, element))
+                    return;
                 var arguments = method.GetParameters().Select(p => ParameterValue(p, e, elements)).ToArray();
                 try
                 {
@@ -147,8 +159,9 @@ namespace Caliburn.Micro
         }
 
         /// <summary>
-        /// A list property fills the list; a single value (a combo box over a plain property) is
-        /// its selection instead, an enumeration offering all its values.
+        /// A list property fills the list. A single value (a combo box named after a plain
+        /// property) is its selection instead, chosen from the plural property (Country from
+        /// Countries) or else, for an enumeration, from all its values.
         /// </summary>
         private static void BindList(Type viewModelType, ItemsControl list, PropertyInfo property)
         {
@@ -169,8 +182,11 @@ namespace Caliburn.Micro
 
             if (!(list is Selector))
                 return;
+            var choices = FindProperty(viewModelType, Pluralize(property.Name));
             var valueType = Nullable.GetUnderlyingType(type) ?? type;
-            if (valueType.IsEnum && list.ItemsSource == null && list.Items.Count == 0)
+            if (choices != null && typeof(IEnumerable).IsAssignableFrom(choices.PropertyType))
+                SetBinding(viewModelType, list, ItemsControl.ItemsSourceProperty, choices, BindingMode.OneWay);
+            else if (valueType.IsEnum && list.ItemsSource == null && list.Items.Count == 0)
                 list.ItemsSource = Enum.GetValues(valueType);
             var target = list is ComboBox combo && combo.IsEditable ? ComboBox.TextProperty : Selector.SelectedItemProperty;
             SetBinding(viewModelType, list, target, property);
@@ -195,6 +211,13 @@ namespace Caliburn.Micro
                 .Where(p => p.Name == name && p.GetIndexParameters().Length == 0)
                 .OrderByDescending(p => p.DeclaringType == type)
                 .FirstOrDefault();
+        }
+
+        private static string Pluralize(string name)
+        {
+            if (name.EndsWith("y") && !name.EndsWith("ay") && !name.EndsWith("ey") && !name.EndsWith("oy"))
+                return name.Substring(0, name.Length - 1) + "ies";
+            return name.EndsWith("s") ? name + "es" : name + "s";
         }
 
         private static string Singularize(string name)

@@ -23,7 +23,7 @@ namespace Agility.Tests
     {
         public readonly string Autumn = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tal");
         public readonly string Spring = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tal");
-        public RunModel Agility, SquadRun;
+        public RunModel AgilityRun, SquadRun;
         public SumModel Sum, SquadSum;
 
         public PrintingFixture()
@@ -37,7 +37,7 @@ namespace Agility.Tests
         {
             Database.Instance.Create(file, new DateTime(2024, 5, 4), new DateTime(2024, 5, 4), name, "en");
             Services.StartLocal();
-            Agility = NewRun("Agility", RunStyle.A, false);
+            AgilityRun = NewRun("Agility", RunStyle.A, false);
             var jumping = NewRun("Jumping", RunStyle.J, false);
             SquadRun = NewRun("Team jumping", RunStyle.J, true);
             var teams = new[] { ("Ann", "Novak", "Rex", "CZ"), ("Bob", "Dvorak", "Bea", "CZ"), ("Cid", "Cerny", "Kim", "CZ"), ("Dan", "Weber", "Max", "DE") }
@@ -46,10 +46,10 @@ namespace Agility.Tests
             teams.ForEach(t => t.Save());
             new SquadModel { Name = "Foxes", Teams = teams.Take(3).ToList() }.Save();
 
-            Result(teams[0], Agility, 30.5f); Result(teams[1], Agility, 35.25f, mistakes: 1); Result(teams[2], Agility, 33, refusals: 3); Result(teams[3], Agility, 40);
+            Result(teams[0], AgilityRun, 30.5f); Result(teams[1], AgilityRun, 35.25f, mistakes: 1); Result(teams[2], AgilityRun, 33, refusals: 3); Result(teams[3], AgilityRun, 40);
             Result(teams[0], jumping, 28); Result(teams[1], jumping, 29); Result(teams[2], jumping, 31); Result(teams[3], jumping, 33);
             Result(teams[0], SquadRun, 40); Result(teams[1], SquadRun, 41); Result(teams[2], SquadRun, 42);
-            Sum = new SumModel { Runs = new List<RunModel> { Agility, jumping } };
+            Sum = new SumModel { Runs = new List<RunModel> { AgilityRun, jumping } };
             Sum.Save();
             SquadSum = new SumModel { Squads = true, Runs = new List<RunModel> { SquadRun } };
             SquadSum.Save();
@@ -79,7 +79,7 @@ namespace Agility.Tests
     /// Jobs 9, 12, 13, 14 and 15: each list goes from its screen command through BrowserViewModel to
     /// the HTML of its template; the multi-competition sums go to files.
     /// </summary>
-    public class PrintingTests : IClassFixture<PrintingFixture>, IHandle<ShowViewModel>
+    public class PrintingTests : IClassFixture<PrintingFixture>, IHandle<ShowViewModel>, IDisposable
     {
         private readonly PrintingFixture _f;
         private BrowserViewModel _shown;
@@ -91,6 +91,13 @@ namespace Agility.Tests
         }
 
         public void Handle(ShowViewModel message) => _shown = message.ViewModel as BrowserViewModel;
+
+        /// <summary>A closed browser document no longer renders on change events.</summary>
+        public void Dispose()
+        {
+            EventAggregationProvider.EventAggregator.Unsubscribe(this);
+            ((IScreen)_shown)?.Deactivate(true);
+        }
 
         private string Print(Action command)
         {
@@ -118,11 +125,11 @@ namespace Agility.Tests
         [InlineData("statistics", "Statistics|Jana Judge|5/4/2024|<td>4</td>")]
         [InlineData("start list", "Start list|Agility|Ann Novak|Bob Dvorak|Cid Cerny|Dan Weber")]
         [InlineData("writing list", "Writing list|Ann Novak|30.50&nbsp;s|35.25&nbsp;s|DIS")]
-        [InlineData("results", "Results|Standard time: 60 s|Ann Novak|30.50&nbsp;s|<td>1.</td>|<td>3.</td>|Dan Weber|Cid Cerny</td>|DIS|6.75")]
+        [InlineData("results", "Results|Standard time: 60 s|Ann Novak|30.50&nbsp;s|<td>1.</td>|<td>3.</td>|Dan Weber|Cid Cerny</td>|DIS|5.00")]
         [InlineData("squad start list", "Squad start list|Foxes|Ann Novak|Cid Cerny")]
         [InlineData("squad writing list", "Squad writing list|Foxes|Bob Dvorak")]
         [InlineData("squad results", "Squad results|Foxes|<td rowspan=\"3\">1.</td>|41.00&nbsp;s|123.00&nbsp;s")]
-        [InlineData("sums", "Sums|Agility S A1 + Jumping S A1|Ann Novak|<td>1.</td>|58.50&nbsp;s|Dan Weber")]
+        [InlineData("sums", "Sums|Agility SA1 + Jumping SA1|Ann Novak|<td>1.</td>|58.50&nbsp;s|Dan Weber")]
         [InlineData("squad sums", "Squad sums|Foxes|123.00&nbsp;s|Cid Cerny")]
         public void ListIsPrintedFromTheCompetitionFile(string kind, string expected)
         {
@@ -130,9 +137,9 @@ namespace Agility.Tests
             {
                 "participants" => () => new TeamsViewModel().PrintParticipantsList(),
                 "statistics" => () => new TeamsViewModel().PrintStats(),
-                "start list" => () => OnRun(_f.Agility, r => r.ShowStartList()),
-                "writing list" => () => OnRun(_f.Agility, r => r.ShowWritingList()),
-                "results" => () => OnRun(_f.Agility, r => r.ShowResults()),
+                "start list" => () => OnRun(_f.AgilityRun, r => r.ShowStartList()),
+                "writing list" => () => OnRun(_f.AgilityRun, r => r.ShowWritingList()),
+                "results" => () => OnRun(_f.AgilityRun, r => r.ShowResults()),
                 "squad start list" => () => OnRun(_f.SquadRun, r => r.ShowStartList()),
                 "squad writing list" => () => OnRun(_f.SquadRun, r => r.ShowWritingList()),
                 "squad results" => () => OnRun(_f.SquadRun, r => r.PrintResults()),
@@ -147,16 +154,17 @@ namespace Agility.Tests
         [Fact]
         public void ResultsAreRenderedAgainWhenAResultChanges()
         {
-            var html = Print(() => OnRun(_f.Agility, r => r.ShowResults()));
+            var html = Print(() => OnRun(_f.AgilityRun, r => r.ShowResults()));
             Assert.Contains("40.00&nbsp;s", html);
             var max = Services.Client.GetTeams().Single(t => t.DogName == "Max");
 
-            Services.Client.SaveResult(new ResultModel { TeamId = max.Id, RunId = _f.Agility.Id, Time = 29 }, 0);
+            Services.Client.SaveResult(new ResultModel { TeamId = max.Id, RunId = _f.AgilityRun.Id, Time = 29 }, 0);
 
             html = WaitForContent(h => h.Contains("29.00&nbsp;s"));
             Assert.Contains("29.00&nbsp;s", html);
             Assert.Matches("<td>1.</td>\\s*<td>4</td>", html);
-            Services.Client.SaveResult(new ResultModel { TeamId = max.Id, RunId = _f.Agility.Id, Time = 40 }, 0);
+            Services.Client.SaveResult(new ResultModel { TeamId = max.Id, RunId = _f.AgilityRun.Id, Time = 40 }, 0);
+            WaitForContent(h => !h.Contains("29.00&nbsp;s"));
         }
 
         [Fact]

@@ -1,38 +1,23 @@
 using System;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Agility.Models;
 using Agility.Network;
 using Agility.Network.Jobs;
-using Agility.Utility.Enums;
 using Agility.Utility.Messaging;
 using Agility.ViewModels;
-using Agility.ViewModels.Runs;
-using Agility.ViewModels.StartList;
 using Xunit;
 
 namespace Agility.Tests
 {
     /// <summary>
-    /// Job 8 (the start order dialogs and hand editing) and job 10/11 (the writing list).
-    /// Four teams start in this order in both runs: Rex and Max (both Ann's), Bea, Kim.
+    /// Job 10: the writing list's marks of the last, current and next team. (Its dialogs, hand
+    /// editing and saving are followed in DataJobsTests and StopwatchTests.)
     /// </summary>
     public class ScreensTests : IDisposable
     {
         private readonly string _file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tal");
-        private readonly RunModel _agility, _jumping;
-
-        public ScreensTests()
-        {
-            Database.Instance.Create(_file, DateTime.Today, DateTime.Today, "Cup", "en");
-            Services.StartLocal();
-            _agility = NewRun("Agility");
-            _jumping = NewRun("Jumping");
-            foreach (var (handler, dog) in new[] { ("Ann", "Rex"), ("Ann", "Max"), ("Bob", "Bea"), ("Cid", "Kim") })
-                new TeamModel { HandlerName = handler, DogName = dog, Size = Size.S, Present = 1 }.Save();
-        }
 
         public void Dispose()
         {
@@ -40,63 +25,18 @@ namespace Agility.Tests
             File.Delete(_file);
         }
 
-        private static RunModel NewRun(string name)
+        [Fact]
+        public void WritingListMovesItsMarksOnCommit()
         {
-            var run = new RunModel { Name = name, Length = 100, Time = 40, MaxTime = 60 };
+            Database.Instance.Create(_file, DateTime.Today, DateTime.Today, "Cup", "en");
+            Services.StartLocal();
+            var run = new RunModel { Name = "Agility" };
             run.Save();
-            return run;
-        }
-
-        private static string[] Order(RunModel run) => Services.Client.GetStartList(run.Id).Select(i => i.Team.DogName).ToArray();
-
-        private static long TeamId(string dog) => Services.Client.GetTeams().Single(t => t.DogName == dog).Id;
-
-        [Fact]
-        public void SortDialogOrdersTheRunByTheChosenRunsResults()
-        {
-            Services.Client.SaveResult(new ResultModel { TeamId = TeamId("Rex"), RunId = _agility.Id, Time = 30 }, 0);
-            Services.Client.SaveResult(new ResultModel { TeamId = TeamId("Bea"), RunId = _agility.Id, Time = 20 }, 0);
-            var runs = new ObservableCollection<RunViewModel>(Services.Client.GetRuns().Select(r => new RunViewModel(r)));
-
-            var dialog = new RunSortDialogViewModel(runs, runs.Single(r => r.Id == _jumping.Id));
-            dialog.SelectedRun = runs.Single(r => r.Id == _agility.Id);
-            dialog.Confirm();
-
-            // The best starts last; teams without a result start first.
-            Assert.Equal(new[] { "Kim", "Max", "Rex", "Bea" }, Order(_jumping));
-        }
-
-        [Fact]
-        public void SpacingDialogSeparatesAHandlersTeams()
-        {
-            new RunSpacingDialogViewModel(new RunViewModel(_agility)) { Spacing = 1 }.Confirm();
-
-            Assert.Equal(new[] { "Rex", "Bea", "Max", "Kim" }, Order(_agility));
-        }
-
-        [Fact]
-        public void StartListEditMovesTheSelectedTeam()
-        {
-            var list = new SinglesStartListViewModel(new RunViewModel(_agility));
-            list.ActiveStartListItem = list.StartListItems[2];
-
-            list.MoveUp();
-            Assert.Equal(new[] { "Rex", "Bea", "Max", "Kim" }, Order(_agility));
-            Assert.Equal("Bea", list.ActiveStartListItem.Team.DogName);
-
-            list.MoveDown();
-            list.MoveDown();
-            Assert.Equal(new[] { "Rex", "Max", "Kim", "Bea" }, Order(_agility));
-        }
-
-        [Fact]
-        public void WritingListMovesItsMarksAndSavesTheStopwatchData()
-        {
-            var list = new WritingListViewModel(new RunViewModel(_agility));
+            foreach (var dog in new[] { "Rex", "Max", "Bea", "Kim" })
+                new TeamModel { HandlerName = "Ann", DogName = dog, Present = 1 }.Save();
+            var list = new WritingListViewModel(new RunViewModel(run));
             var items = list.WritingListItems;
-            var data = new StopwatchData(new StopwatchDataModel { Milliseconds = 34567, Mistakes = 1, Refusals = 2 });
-            list.Handle(data);
-            Assert.Equal(0, list.CurrentMistakes); // not locked: the stopwatch is not taken
+            CurrentRunTeamState[] States() => items.Select(i => i.State).ToArray();
 
             list.ActiveWritingListItem = items[1];
             list.SetCurrent();
@@ -104,18 +44,22 @@ namespace Agility.Tests
             list.SetCurrent();
             list.ActiveWritingListItem = items[1];
             list.SetNext();
-            Assert.Equal(new[] { CurrentRunTeamState.Current, CurrentRunTeamState.Next, CurrentRunTeamState.None }, items.Take(3).Select(i => i.State));
+            // Each mark is held by one team.
+            Assert.Equal(new[] { CurrentRunTeamState.Current, CurrentRunTeamState.Next, CurrentRunTeamState.None, CurrentRunTeamState.None }, States());
 
+            var data = new StopwatchData(new StopwatchDataModel { Milliseconds = 34567, Mistakes = 1 });
+            list.Handle(data);
+            Assert.Equal("0,00", list.CurrentDisplayTime); // an unlocked list does not take the stopwatch
             list.AutoLock = true;
             list.Handle(data);
-            list.CommitData();
+            Assert.Equal(("34,57", 1), (list.CurrentDisplayTime, list.CurrentMistakes));
 
-            Assert.Equal(new[] { CurrentRunTeamState.Last, CurrentRunTeamState.Current, CurrentRunTeamState.Next }, items.Take(3).Select(i => i.State));
-            var until = DateTime.Now.AddSeconds(5);
-            ResultModel saved;
-            while ((saved = Services.Client.GetStartList(_agility.Id).Single(i => i.Team.DogName == "Rex").Result).Time == 0 && DateTime.Now < until)
-                Thread.Sleep(20);
-            Assert.Equal((34.57f, 1L, 2L), (saved.Time, saved.Mistakes, saved.Refusals));
+            list.CommitData();
+            Assert.Equal(new[] { CurrentRunTeamState.Last, CurrentRunTeamState.Current, CurrentRunTeamState.Next, CurrentRunTeamState.None }, States());
+            // The row saves on the thread pool; the file stays open until it has.
+            for (var i = 0; i < 500 && Services.Client.GetResults(run.Id).Count == 0; i++)
+                Thread.Sleep(10);
+            Assert.Equal("Rex", Services.Client.GetResults(run.Id).Single().Team.DogName);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Agility.Tests
         private string PortEnd => Path.Combine(_dir, "port");
         private string DeviceEnd => Path.Combine(_dir, "device");
 
-        public void Handle(StopwatchData message) => _received.Add(message.Data);
+        void IHandle<StopwatchData>.Handle(StopwatchData message) => _received.Add(message.Data);
 
         public void Dispose()
         {

@@ -53,5 +53,11 @@ namespace Game.Tests
         [InlineData(nameof(Scenarios.BadEnding))]
         [InlineData(nameof(Scenarios.GoodEnding))]
         public void Job6_Endings(string scenario) => RunScenario(scenario);
+    
+
+        [Theory]
+        [InlineData(nameof(Scenarios.WallStopsPlayer))]
+        [InlineData(nameof(Scenarios.ModesAndMenus))]
+        public void EngineRules_CollisionMenusGameModes(string scenario) => RunScenario(scenario);
     }
 }

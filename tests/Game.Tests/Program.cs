@@ -76,10 +76,13 @@ namespace Game.Tests
                 p.WaitForExit();
         }
 
+        /// <summary>Moves the pointer to a point of the 256x192 game view, as scaled into the window.</summary>
         public void MouseTo(int x, int y)
         {
             Rectangle w = game.Window.ClientBounds;
-            X($"mousemove {w.X + x} {w.Y + y}");
+            Rectangle view = game.screenRectangle;
+            float zoom = game.gameCamera.Zoom;
+            X($"mousemove {w.X + view.X + (int)(x * zoom)} {w.Y + view.Y + (int)(y * zoom)}");
         }
 
         /// <summary>Waits until the condition holds, failing after the given seconds.</summary>

@@ -93,9 +93,8 @@ namespace Game.Tests
             Assert.Equal("bgm", AGSound.currentTrackName);
             Assert.Equal(GamemanHooker.blendCaveForeground, GamemanHooker.blendForeground);
             foreach (object o in d.Hold("a", () => Room.GetCurrentIndex() == 1, "teleport to RoomMain")) yield return o;
-            foreach (object o in d.Until(() => GamemanHooker.gameMode == GAMEMODE.play, "fade")) yield return o;
+            foreach (object o in d.Until(() => Player.position == new Point(2200, 2336), "arrival in RoomMain")) yield return o;
             Assert.Equal("RoomMain", Room.current.name);
-            Assert.InRange(Player.position.X, 2190, 2210);
         }
 
         public static IEnumerator PauseMenu(Driver d)
@@ -122,7 +121,7 @@ namespace Game.Tests
             throw new Exception("Yes did not close the game");
         }
 
-        /// <summary>Both endings share the way there: hookshot, ten coins in RoomMain, the gate.</summary>
+        /// <summary>Both endings start the same way: the hookshot, then the teleport into RoomMain.</summary>
         static IEnumerable ToRoomMain(Driver d)
         {
             return Seq(Play(d), WalkTo(d, 2368), d.Hold("a", () => Room.GetCurrentIndex() == 1, "teleport"),
@@ -175,6 +174,40 @@ namespace Game.Tests
             foreach (object o in WalkTo(d, 1372)) yield return o;
             foreach (object o in d.Key("w")) yield return o;
             foreach (object o in Ending(d, true)) yield return o;
+        }
+    
+
+        // Engine rules the jobs rest on.
+
+        /// <summary>The player stops against solid objects: the wall left of RoomMain's arrival.</summary>
+        public static IEnumerator WallStopsPlayer(Driver d)
+        {
+            foreach (object o in ToRoomMain(d)) yield return o;
+            foreach (object o in d.Until(() => Player.position == new Point(2200, 2336), "arrival")) yield return o;
+            foreach (object o in d.Hold("a", () => Player.position.X < 2060 && Player.velocity.X == 0, "stopped at the wall")) yield return o;
+            Assert.Equal(2052, Player.position.X);
+        }
+
+        /// <summary>
+        /// Escape cancels the current menu: on the title it starts play, in play it pauses, in the
+        /// exit confirm No returns to the menu that opened it, and in the pause menu it resumes play.
+        /// </summary>
+        public static IEnumerator ModesAndMenus(Driver d)
+        {
+            foreach (object o in d.Until(() => GamemanHooker.titleMenuManager.current?.Status == MENUSTATUS.Idle, "title menu")) yield return o;
+            foreach (object o in d.Key("m")) yield return o;
+            foreach (object o in d.Key("Escape")) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.gameMode == GAMEMODE.play, "play after the title")) yield return o;
+            foreach (object o in d.Key("Escape")) yield return o;
+            Assert.Equal(GAMEMODE.pause, GamemanHooker.gameMode);
+            foreach (object o in d.Until(() => GamemanHooker.pauseMenuManager.current.Status == MENUSTATUS.Idle, "pause menu")) yield return o;
+            foreach (object o in d.Click(64, 135)) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.pauseMenuManager.currentName == "Exit" && GamemanHooker.pauseMenuManager.current.Status == MENUSTATUS.Idle, "exit confirm")) yield return o;
+            foreach (object o in d.Click(128, 135)) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.pauseMenuManager.currentName == "Main" && GamemanHooker.pauseMenuManager.current.Status == MENUSTATUS.Idle, "back in the pause menu")) yield return o;
+            foreach (object o in d.Key("Escape")) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.gameMode == GAMEMODE.play, "play again")) yield return o;
+            Assert.False(GamemanHooker.pauseMenuManager.active);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Agility.Models
         [Ignore, JsonIgnore, CsvField(Ignore = true)]
         public bool IsMultiSize => SizeConfig.sizeMappings[Size].Count > 1;
         [Ignore, JsonIgnore, CsvField(Ignore = true)]
-        public string DisplayCategory => Variant == RunVariant.Open ? Category.ToString() : "";
+        public string DisplayCategory => Variant == RunVariant.Closed ? Category.ToString() : "";
         [Ignore, JsonIgnore, CsvField(Ignore = true)]
         public string FullName => $"{Name} {Size.Description()} {DisplayCategory}";
 

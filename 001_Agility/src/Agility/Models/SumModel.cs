@@ -21,10 +21,10 @@ namespace Agility.Models
 
         /// <summary>
         /// Unlike FullName there is no space before the category, e.g. "Jump L + Agility LA3" for
-        /// an open run in category A3.
+        /// a closed run in category A3.
         /// </summary>
         public string RunNamesWithPlusSign() {
-            return string.Join(" + ", Runs.Select(r => $"{r.Name} {r.Size.Description()}{(r.Variant == RunVariant.Open ? r.Category.ToString() : "")}"));
+            return string.Join(" + ", Runs.Select(r => $"{r.Name} {r.Size.Description()}{(r.Variant == RunVariant.Closed ? r.Category.ToString() : "")}"));
         }
 
         public void Save() { Client.SaveSum(this); }

@@ -476,6 +476,8 @@ namespace Agility.Network
 
             foreach (var r in results)
             {
+                // Under the course time the query gives a time penalty of -0, which prints as "-0".
+                r.TimePenalty = Math.Abs(r.TimePenalty);
                 // Rating bands on TotalPenalty: below 6 is V, below 16 is VD, below 26 is D.
                 // Disqualified entries, or 26 and above, get BO.
                 if (!r.Disq && r.TotalPenalty < 26f)

@@ -1,10 +1,8 @@
 using System.Linq;
 using Agility.Models;
-using Agility.Models.Computed;
 using Agility.Network;
 using Agility.Network.Jobs;
 using Agility.Utility;
-using Agility.Utility.Enums;
 using Agility.Utility.Messaging;
 using Caliburn.Micro;
 

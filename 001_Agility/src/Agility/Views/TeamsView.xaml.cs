@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using Agility.ViewModels;
 
 namespace Agility.Views
 {
@@ -13,6 +15,14 @@ namespace Agility.Views
         public TeamsView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A row's button toggles that team's presence on the chosen day.
+        /// </summary>
+        private void TogglePresence(object sender, RoutedEventArgs e)
+        {
+            ((TeamViewModel)((FrameworkElement)sender).DataContext).TogglePresence();
         }
     } //class
 } //namespace
