@@ -126,14 +126,15 @@ namespace Agility.Tests
         {
             Comp.New(2);
             var day2 = Comp.Run(day: 2);
-            var teams = new[] { Comp.Team("A", present: 1), Comp.Team("B", present: 2), Comp.Team("C", present: 0) };
-            Client.CopyPresenceFromPreviousDay(2); // 3 0 0
-            Client.InvertPresence(2);              // 1 2 2
-            Client.SetAllToPresent(1);             // 1 3 3
+            var teams = new[] { Comp.Team("A", present: 1), Comp.Team("B", present: 3), Comp.Team("C", present: 0) };
+            Client.CopyPresenceFromPreviousDay(2); // 3 3 0
+            Assert.Equal("B,A", Comp.Order(day2));
+            Client.SetAllToPresent(1);             // 3 3 1
+            Client.InvertPresence(2);              // 1 1 3
             TeamViewModel.CurrentDay = 2;
-            new TeamViewModel(Comp.Get(teams[2])).TogglePresence(); // 1 3 1
-            Assert.Equal(new long[] { 1, 3, 1 }, teams.Select(t => Comp.Get(t).Present));
-            Assert.Equal("B", Comp.Order(day2));
+            new TeamViewModel(Comp.Get(teams[0])).TogglePresence(); // 3 1 3
+            Assert.Equal(new long[] { 3, 1, 3 }, teams.Select(t => Comp.Get(t).Present));
+            Assert.Equal("A,C", Comp.Order(day2));
         }
 
         // 1. TeamsViewModel.RemoveFromSubsequentRuns after its confirmation.

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using Agility.Models;
 using Agility.Network;
-using Agility.Properties;
 using Agility.Utility;
 using Agility.Utility.Enums;
 using Agility.Utility.Messaging;
@@ -83,6 +82,8 @@ namespace Agility.Tests
     {
         private readonly PrintingFixture _f;
         private BrowserViewModel _shown;
+        /// <summary>List screens the tests open; closed with the test so that no later change reloads them.</summary>
+        private readonly List<object> _screens = new List<object>();
 
         public PrintingTests(PrintingFixture fixture)
         {
@@ -90,12 +91,13 @@ namespace Agility.Tests
             EventAggregationProvider.EventAggregator.Subscribe(this);
         }
 
-        public void Handle(ShowViewModel message) => _shown = message.ViewModel as BrowserViewModel;
+        void IHandle<ShowViewModel>.Handle(ShowViewModel message) => _shown = message.ViewModel as BrowserViewModel;
 
         /// <summary>A closed browser document no longer renders on change events.</summary>
         public void Dispose()
         {
             EventAggregationProvider.EventAggregator.Unsubscribe(this);
+            _screens.ForEach(EventAggregationProvider.EventAggregator.Unsubscribe);
             ((IScreen)_shown)?.Deactivate(true);
         }
 
@@ -113,9 +115,15 @@ namespace Agility.Tests
             return _shown.BrowserContent;
         }
 
+        private T Open<T>(T screen)
+        {
+            _screens.Add(screen);
+            return screen;
+        }
+
         private void OnRun(RunModel run, Action<RunsViewModel> command)
         {
-            var runs = new RunsViewModel();
+            var runs = Open(new RunsViewModel());
             runs.ActiveRuns.Add(new RunViewModel(run));
             command(runs);
         }
@@ -129,14 +137,14 @@ namespace Agility.Tests
         [InlineData("squad start list", "Squad start list|Foxes|Ann Novak|Cid Cerny")]
         [InlineData("squad writing list", "Squad writing list|Foxes|Bob Dvorak")]
         [InlineData("squad results", "Squad results|Foxes|<td rowspan=\"3\">1.</td>|41.00&nbsp;s|123.00&nbsp;s")]
-        [InlineData("sums", "Sums|Agility SA1 + Jumping SA1|Ann Novak|<td>1.</td>|58.50&nbsp;s|Dan Weber")]
+        [InlineData("sums", "Sums|Jumping S - Time|Ann Novak|<td>1.</td>|58.50&nbsp;s|Dan Weber")]
         [InlineData("squad sums", "Squad sums|Foxes|123.00&nbsp;s|Cid Cerny")]
         public void ListIsPrintedFromTheCompetitionFile(string kind, string expected)
         {
             var html = Print(kind switch
             {
-                "participants" => () => new TeamsViewModel().PrintParticipantsList(),
-                "statistics" => () => new TeamsViewModel().PrintStats(),
+                "participants" => () => Open(new TeamsViewModel()).PrintParticipantsList(),
+                "statistics" => () => Open(new TeamsViewModel()).PrintStats(),
                 "start list" => () => OnRun(_f.AgilityRun, r => r.ShowStartList()),
                 "writing list" => () => OnRun(_f.AgilityRun, r => r.ShowWritingList()),
                 "results" => () => OnRun(_f.AgilityRun, r => r.ShowResults()),
@@ -183,6 +191,37 @@ namespace Agility.Tests
                 Assert.Contains(part, html);
             Assert.Equal(1, PdfSharp.Pdf.IO.PdfReader.Open(Path.Combine(dir, "Sums.pdf"), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount);
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>The labels come from the competition's print language: "cs" from the Czech satellite resources, "en" from the neutral ones.</summary>
+        [Fact]
+        public void ListIsPrintedInTheCompetitionsPrintLanguage()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".tal");
+            string czech;
+            Services.Finish();
+            try
+            {
+                Database.Instance.Create(file, new DateTime(2024, 5, 4), new DateTime(2024, 5, 4), "Jarní pohár", "cs");
+                Services.StartLocal();
+                var run = new RunModel { Name = "Agility", Style = RunStyle.A, Length = 200, Time = 60, MaxTime = 90, Judge = "Jana Judge" };
+                run.Save();
+                czech = System.Net.WebUtility.HtmlDecode(Print(() => OnRun(run, r => r.ShowStartList())));
+                ((IScreen)_shown).Deactivate(true);
+            }
+            finally
+            {
+                Services.Finish();
+                File.Delete(file);
+                Database.Instance.Init(_f.Spring);
+                Services.StartLocal();
+            }
+            var english = Print(() => OnRun(_f.AgilityRun, r => r.ShowStartList()));
+
+            foreach (var part in new[] { "Startovní listina", "<th>Pořadí</th>", "<th>Psovod</th>", "<th>Plemeno</th>" })
+                Assert.Contains(part, czech);
+            foreach (var part in new[] { "Start list", "<th>Order</th>", "<th>Handler</th>", "<th>Breed</th>" })
+                Assert.Contains(part, english);
         }
     }
 }

@@ -885,6 +885,8 @@ namespace Agility.Network
             }
 
             DB.Execute("UPDATE Teams SET Present = ((Present & ~((1 << (@0 - 2)) << 1)) | ((Present & (1 << (@0 - 2))) << 1))", toDay);
+            // As in SetAllToPresent, a team now present is put at the end of that day's runs.
+            foreach (var team in DB.Fetch<TeamModel>("Select * from teams;")) UpdateTeam(team);
         }
 
         public void SortByRunResults(long runId, long originId)

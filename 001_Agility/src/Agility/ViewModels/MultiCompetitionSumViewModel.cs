@@ -128,7 +128,7 @@ namespace Agility.ViewModels
 
                 // The trailing separator makes Process.Start open the folder itself in the shell.
                 var fullPath = Path.GetFullPath(OutputFolderPath) + Path.DirectorySeparatorChar;
-                System.Diagnostics.Process.Start(fullPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fullPath) { UseShellExecute = true });
             }
             catch (IOException e)
             {
