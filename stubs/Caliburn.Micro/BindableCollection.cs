@@ -8,14 +8,6 @@ namespace Caliburn.Micro
 {
     public class BindableCollection<T> : ObservableCollection<T>
     {
-        public BindableCollection()
-        {
-        }
-
-        public BindableCollection(IEnumerable<T> collection) : base(collection)
-        {
-        }
-
         /// <summary>
         /// Adds one item at a time, so listeners see an Add for each.
         /// </summary>

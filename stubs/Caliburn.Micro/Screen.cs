@@ -49,7 +49,7 @@ namespace Caliburn.Micro
         /// <summary>
         /// The conductor holding this screen, if any.
         /// </summary>
-        public object Parent { get; set; }
+        internal object Parent { get; set; }
 
         /// <summary>
         /// Set by the window manager while the screen is shown in a window: closes that window

@@ -25,7 +25,7 @@ namespace Caliburn.Micro
             CreateWindow(rootModel, false).Show();
         }
 
-        protected virtual Window CreateWindow(object rootModel, bool isDialog)
+        private Window CreateWindow(object rootModel, bool isDialog)
         {
             var view = ViewLocator.LocateForModel(rootModel, null, null);
             ViewModelBinder.Bind(rootModel, view, null);

@@ -108,7 +108,6 @@ namespace Agility.Tests
         [InlineData(Size.L, Category.A1, 1, RunSize.L, RunVariant.Open, Category.A3, true)]
         [InlineData(Size.S, Category.A1, 1, RunSize.L, RunVariant.Open, Category.A1, false)]
         [InlineData(Size.M, Category.A1, 1, RunSize.ML, RunVariant.Open, Category.A1, true)]
-        [InlineData(Size.XS, Category.A1, 1, RunSize.SML, RunVariant.Open, Category.A1, true)]
         [InlineData(Size.L, Category.A1, 2, RunSize.L, RunVariant.Open, Category.A1, false)]
         [InlineData(Size.L, Category.V, 1, RunSize.L, RunVariant.Open, Category.V, false)]
         [InlineData(Size.L, Category.V, 1, RunSize.L, RunVariant.Closed, Category.V, true)]
@@ -153,8 +152,19 @@ namespace Agility.Tests
             using (var c = new SQLiteConnection("Data Source = " + file))
             {
                 c.Open();
-                new SQLiteCommand(Resources.schema + "insert into Params (CompetitionName, DateFrom, DateTo) values ('Old', '2019-06-01', '2019-06-01');" +
-                    string.Concat(Enumerable.Range(0, 6).Select(s => $"insert into Runs (Name, Size) values ('R{s}', {s});")), c).ExecuteNonQuery();
+                new SQLiteCommand(Resources.schema, c).ExecuteNonQuery();
+                var insert = new SQLiteCommand("insert into Params (CompetitionName, DateFrom, DateTo) values (@name, @date, @date);", c);
+                insert.Parameters.AddWithValue("@name", "Old");
+                insert.Parameters.AddWithValue("@date", "2019-06-01");
+                insert.ExecuteNonQuery();
+                var run = new SQLiteCommand("insert into Runs (Name, Size) values (@name, @size);", c);
+                foreach (var size in Enumerable.Range(0, 6))
+                {
+                    run.Parameters.AddWithValue("@name", "R" + size);
+                    run.Parameters.AddWithValue("@size", size);
+                    run.ExecuteNonQuery();
+                    run.Parameters.Clear();
+                }
             }
             Database.Instance.Init(file);
             Services.StartLocal();

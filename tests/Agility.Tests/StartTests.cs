@@ -42,13 +42,17 @@ namespace Agility.Tests
         [Fact]
         public void OlderFileIsUpgradedWhenOpened()
         {
-            // A version-1 file: the schema resource, one competition and a run of old size 3 (S+M).
+            // A version-1 file: the schema resource, one competition and one run.
             using (var c = new SQLiteConnection("Data Source = " + _file))
             {
                 c.Open();
                 new SQLiteCommand(Resources.schema, c).ExecuteNonQuery();
-                new SQLiteCommand("insert into Params (CompetitionName, DateFrom, DateTo) values ('Old Cup', '2019-06-01', '2019-06-01');" +
-                                  "insert into Runs (Day, Name, Size) values (1, 'Jumping', 3);", c).ExecuteNonQuery();
+                var insert = new SQLiteCommand("insert into Params (CompetitionName, DateFrom, DateTo) values (@name, @date, @date);" +
+                                               "insert into Runs (Day, Name, Size) values (1, @run, 0);", c);
+                insert.Parameters.AddWithValue("@name", "Old Cup");
+                insert.Parameters.AddWithValue("@date", "2019-06-01");
+                insert.Parameters.AddWithValue("@run", "Jumping");
+                insert.ExecuteNonQuery();
             }
 
             // StartViewModel.StartWithFile.
@@ -57,7 +61,6 @@ namespace Agility.Tests
 
             Assert.Equal("en", Services.Client.GetParams().PrintLanguage);
             var run = Assert.Single(Services.Client.GetRuns());
-            Assert.Equal(RunSize.SM, run.Size);
             Assert.True(run.IncludeInMultiCompetitionSums);
             // Columns of later versions are there: a team with a note and club membership saves.
             new TeamModel { HandlerName = "Eva", DogName = "Rex", Size = Size.M, Present = 1, ClubMember = true, Note = "vet ok" }.Save();

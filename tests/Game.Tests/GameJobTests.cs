@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Xunit;
 
 namespace Game.Tests
@@ -23,11 +24,14 @@ namespace Game.Tests
             };
             using (Process p = Process.Start(info))
             {
+                StringBuilder error = new StringBuilder();
                 p.OutputDataReceived += (s, e) => { };
+                p.ErrorDataReceived += (s, e) => error.AppendLine(e.Data);
                 p.BeginOutputReadLine();
-                string error = p.StandardError.ReadToEnd();
+                p.BeginErrorReadLine();
                 bool exited = p.WaitForExit(120000);
                 if (!exited) p.Kill(true);
+                else p.WaitForExit();
                 Assert.True(exited && p.ExitCode == 0, $"{name}: {error}");
             }
         }

@@ -116,7 +116,18 @@ namespace Agility.ViewModels
             }
         }
 
-        public long Paid { get => _team.Paid; set => _team.Paid = value; }
+        public long Paid
+        {
+            get => _team.Paid;
+            set
+            {
+                if (value == _team.Paid) return;
+
+                _team.Paid = value;
+
+                NotifyOfPropertyChange(() => Paid);
+            }
+        }
 
         public string Osa
         {
