@@ -357,19 +357,20 @@ namespace Agility.Tests
             var run = Comp.Run();
             Comp.Team("A");
             var row = new WritingListItemViewModel(Client.GetStartList(run.Id).Single());
-            ResultModel Saved() => Client.GetStartList(run.Id).Single().Result;
-            void WaitFor(Func<ResultModel, bool> done)
+            ResultModel Saved(Action change)
             {
-                for (var i = 0; i < 500 && !done(Saved()); i++) Thread.Sleep(10);
-                Assert.True(done(Saved()));
+                using (var save = new SaveWaiter())
+                {
+                    change();
+                    save.Wait();
+                }
+                return Client.GetStartList(run.Id).Single().Result;
             }
 
-            row.Time = 35.5f;
-            WaitFor(r => r.Time == 35.5f);
-            row.Mistakes = 2;
-            WaitFor(r => r.Mistakes == 2);
-            row.SetResultData(1, 1, 34567m);
-            WaitFor(r => (r.Time, r.Mistakes, r.Refusals) == (34.57f, 1, 1));
+            Assert.Equal(35.5f, Saved(() => row.Time = 35.5f).Time);
+            Assert.Equal(2, Saved(() => row.Mistakes = 2).Mistakes);
+            var r = Saved(() => row.SetResultData(1, 1, 34567m));
+            Assert.Equal((34.57f, 1L, 1L), (r.Time, r.Mistakes, r.Refusals));
             Assert.Equal(5 + 5, Client.GetResults(run.Id).Single().Penalty);
         }
 

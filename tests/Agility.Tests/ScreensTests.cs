@@ -54,11 +54,12 @@ namespace Agility.Tests
             list.Handle(data);
             Assert.Equal(("34,57", 1), (list.CurrentDisplayTime, list.CurrentMistakes));
 
-            list.CommitData();
+            using (var save = new SaveWaiter())
+            {
+                list.CommitData();
+                save.Wait();
+            }
             Assert.Equal(new[] { CurrentRunTeamState.Last, CurrentRunTeamState.Current, CurrentRunTeamState.Next, CurrentRunTeamState.None }, States());
-            // The row saves on the thread pool; the file stays open until it has.
-            for (var i = 0; i < 500 && Services.Client.GetResults(run.Id).Count == 0; i++)
-                Thread.Sleep(10);
             Assert.Equal("Rex", Services.Client.GetResults(run.Id).Single().Team.DogName);
         }
     }

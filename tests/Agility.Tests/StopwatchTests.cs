@@ -116,26 +116,23 @@ namespace Agility.Tests
             list.SetCurrent();
 
             Connect(StopwatchType.Test, PortEnd);
-            // It ticks every 500 ms from 0.
-            StopwatchDataModel data = null;
+            // It ticks every 500 ms from 0; the list shows the last time it took.
+            var zero = new StopwatchDataModel().FormattedTime;
             var until = DateTime.Now.AddSeconds(5);
-            while ((data == null || data.Milliseconds == 0) && DateTime.Now < until)
-            {
-                _received.TryTake(out data, 600);
-            }
-            Assert.True(data?.Milliseconds > 0);
-            list.CommitData();
-            StopwatchProvider.Stopwatch.Disconnect();
-
-            // The row saves on the thread pool.
-            ResultModel saved = null;
-            until = DateTime.Now.AddSeconds(5);
-            while ((saved == null || saved.Time == 0) && DateTime.Now < until)
+            while (list.CurrentDisplayTime == zero && DateTime.Now < until)
             {
                 Thread.Sleep(50);
-                saved = Services.Client.GetStartList(run.Id).Single().Result;
             }
-            var published = _received.Append(data).Select(d => (float)Math.Round(d.Milliseconds / 1000m, 2));
+            Assert.NotEqual(zero, list.CurrentDisplayTime);
+            using (var save = new SaveWaiter())
+            {
+                list.CommitData();
+                save.Wait();
+            }
+            StopwatchProvider.Stopwatch.Disconnect();
+
+            var saved = Services.Client.GetStartList(run.Id).Single().Result;
+            var published = _received.Select(d => (float)Math.Round(d.Milliseconds / 1000m, 2));
             Assert.Contains(saved.Time, published);
             Assert.Equal(0, saved.Mistakes);
         }
