@@ -62,6 +62,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(nameof(Scenarios.WallStopsPlayer))]
         [InlineData(nameof(Scenarios.ModesAndMenus))]
+        [InlineData(nameof(Scenarios.VolumeToNothingAndBack))]
         public void EngineRules_CollisionMenusGameModes(string scenario) => RunScenario(scenario);
     }
 }

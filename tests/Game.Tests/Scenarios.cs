@@ -189,6 +189,29 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The pause menu's volume goes down to nothing and back up to full while the music and a
+        /// tracked sound play; each step sets both to the volume the bar shows.
+        /// </summary>
+        public static IEnumerator VolumeToNothingAndBack(Driver d)
+        {
+            foreach (object o in Play(d)) yield return o;
+            foreach (object o in WalkTo(d, 2300)) yield return o;
+            foreach (object o in d.Until(() => AGSound.bgmPlaying, "music")) yield return o;
+            var sound = AGSound.PlaySound("Extend");
+            foreach (object o in d.Key("Escape")) yield return o;
+            foreach (object o in d.Until(() => GamemanHooker.pauseMenuManager.current.Status == MENUSTATUS.Idle, "pause menu")) yield return o;
+            for (int step = 1; step <= 20; step++)
+            {
+                foreach (object o in d.Click(step <= 10 ? 128 : 221, 73)) yield return o;
+                float bar = Math.Abs(10 - step) / 10f;
+                Assert.Equal(bar, AGSound.masterVolume, 3);
+                Assert.Equal(0.75f * bar, AGSound.currentTrack.Volume, 3);
+                Assert.Equal(0.3f * bar, sound.Volume, 3);
+            }
+            Assert.True(AGSound.bgmPlaying);
+        }
+
+        /// <summary>
         /// Escape cancels the current menu: on the title it starts play, in play it pauses, in the
         /// exit confirm No returns to the menu that opened it, and in the pause menu it resumes play.
         /// </summary>

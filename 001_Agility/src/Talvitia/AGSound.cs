@@ -37,6 +37,7 @@ namespace Talvitia
             }
             set
             {
+                value = MathHelper.Clamp(value, 0, 1);
                 if (currentTrack != null && currentTrackName != null)
                     currentTrack.Volume = tracks[currentTrackName].volume * value * bgmvl;
 				foreach (Sound sound in sounds.Values)
@@ -44,13 +45,13 @@ namespace Talvitia
 					foreach (SoundEffectInstance effect in sound.instances)
 					{
 						// Each instance's own volume factor is recovered by dividing by the old
-						// master and sound volumes. This divides by zero if either is 0, so it
-						// must run before mstrvl is updated.
-						float i = effect.Volume/mstrvl/sound.volume;
+						// master and sound volumes, so this runs before mstrvl is updated. A silent
+						// master keeps none, so the instance takes the full factor PlaySound defaults to.
+						float i = mstrvl > 0 ? effect.Volume/mstrvl/sound.volume : 1;
 						effect.Volume = sound.volume*i*value;
 					}
 				}
-                mstrvl = MathHelper.Clamp(value, 0, 1);
+                mstrvl = value;
             }
         }
 		
