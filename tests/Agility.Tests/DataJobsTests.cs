@@ -120,6 +120,37 @@ namespace Agility.Tests
             Assert.Equal("", Comp.Order(run));
         }
 
+        // 1. A team made as TeamsViewModel.NewTeam makes it holds "" where nothing was typed, as an imported one.
+        [Fact]
+        public void Teams_NewTeamLeftEmptyHoldsEmptyTexts()
+        {
+            Comp.New();
+            var vm = new TeamEditViewModel(new TeamModel { Squad = new SquadModel() }, 1);
+            vm.Activate();
+            vm.DogName = "Rex";
+            vm.Save();
+            var saved = Client.GetTeams().Single();
+            Assert.Equal(("", "Rex "), (saved.BookNumber, saved.DogFullName));
+        }
+
+        // 1. The team editor's Squads box: its choice is the team's squad.
+        [Fact]
+        public void Teams_SquadChosenInTheEditorIsSaved()
+        {
+            Comp.New();
+            var a = Comp.Team("A");
+            Comp.Squad("X");
+            var y = Comp.Squad("Y");
+            var vm = new TeamEditViewModel(Comp.Get(a), 1);
+            vm.Activate();
+            Assert.Null(vm.SelectedSquad);
+            vm.SelectedSquad = vm.Squads.Single(s => s.Id == y.Id);
+            vm.Save();
+            Assert.Equal(y.Id, Comp.Get(a).SquadId);
+            var again = new TeamEditViewModel(Comp.Get(a), 1);
+            Assert.Same(again.Squads.Single(s => s.Id == y.Id), again.SelectedSquad);
+        }
+
         // 1. Attendance: TeamsViewModel's commands after their confirmation, TeamViewModel.TogglePresence.
         [Fact]
         public void Teams_AttendancePerDay()
@@ -237,6 +268,24 @@ namespace Agility.Tests
             Assert.Empty(Client.GetSquadStartList(run.Id));
         }
 
+        // 4. Cancel in the squad editor (the list's own row) puts the name and members back.
+        [Fact]
+        public void Squads_CancelPutsNameAndMembersBack()
+        {
+            Comp.New();
+            var (a, b) = (Comp.Team("A"), Comp.Team("B"));
+            Comp.Squad("X", a, b);
+            var vm = new SquadViewModel(Client.GetSquads().Single());
+            vm.Activate();
+            vm.SquadName = "Y";
+            vm.RemoveItem(b);
+            vm.Cancel();
+            Assert.Equal(("X", "A,B"), (vm.SquadName, string.Join(",", vm.SelectedItems.Select(t => t.HandlerName))));
+            vm.Activate();
+            vm.Save();
+            Assert.Equal(("X", 2), (Client.GetSquads().Single().Name, Client.GetSquads().Single().Teams.Count));
+        }
+
         // 5. RunsViewModel.NewRun / EditActiveRun open RunEditViewModel; PasteParameters and
         // RunEditViewModel.Destroy end, after their confirmation, in SaveRuns and RunEditViewModelData.Destroy.
         [Fact]
@@ -276,6 +325,20 @@ namespace Agility.Tests
             Assert.True(new RunEditViewModel(new RunViewModel(source)).CanDestroy);
             new RunEditViewModelData(source).Destroy();
             Assert.Equal(targets.Select(r => r.Id).OrderBy(i => i), Client.GetRuns().Select(r => r.Id).OrderBy(i => i));
+        }
+
+        // 5. A closed V run made for all sizes: V runs only, one a size.
+        [Fact]
+        public void Runs_ClosedVForAllSizesMakesVRunsOnly()
+        {
+            Comp.New();
+            var vm = new RunEditViewModel(new RunViewModel(new RunModel()));
+            vm.RunName = "Jump";
+            vm.Size = RunSize.XS;
+            vm.Variant = RunVariant.Closed;
+            vm.Category = Category.V;
+            vm.Save(true);
+            Assert.Equal(new[] { "XS V", "S V", "M V", "MedL V", "L V" }, Client.GetRuns().OrderBy(r => r.Size).Select(r => $"{r.Size} {r.Category}"));
         }
 
         // 6. RunsViewModel.RegenerateStartList and PasteStartList after their confirmation.

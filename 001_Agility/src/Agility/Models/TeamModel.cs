@@ -18,28 +18,28 @@ namespace Agility.Models
         public long StartNum { set; get; }
 
         [CsvField(Name = "book")]
-        public string BookNumber { set; get; }
+        public string BookNumber { set; get; } = "";
 
         [CsvField(Name = "first_name")]
-        public string HandlerName { set; get; }
+        public string HandlerName { set; get; } = "";
 
         [CsvField(Name = "surname")]
-        public string HandlerSurname { set; get; }
+        public string HandlerSurname { set; get; } = "";
 
         [CsvField(Name = "dog_name")]
-        public string DogName { set; get; }
+        public string DogName { set; get; } = "";
 
         [CsvField(Name = "kennel")]
-        public string DogKennel { set; get; }
+        public string DogKennel { set; get; } = "";
 
         [CsvField(Name = "breed")]
-        public string DogBreed { set; get; }
+        public string DogBreed { set; get; } = "";
 
         [CsvField(Name = "dog_nickname")]
-        public string DogNick { set; get; }
+        public string DogNick { set; get; } = "";
 
         [CsvField(Name = "note")]
-        public string Note { set; get; }
+        public string Note { set; get; } = "";
 
         /// <summary>
         /// Used by IsCzech; teams with any other code are counted as foreign in statistics.
@@ -73,7 +73,7 @@ namespace Agility.Models
         public bool ClubMember { set; get; }
 
         [CsvField(Name = "osa")]
-        public string Osa { set; get; }
+        public string Osa { set; get; } = "";
 
         [CsvField(Ignore = true)]
         public bool Confirmed { set; get; }

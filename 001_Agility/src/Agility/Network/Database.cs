@@ -950,8 +950,8 @@ namespace Agility.Network
                     if (run.Size != size)
                     {
                         cloneConfigure(size);
-                        continue;
                     }
+                    continue;
                 }
 
                 if (run.Variant == RunVariant.Closed)

@@ -74,7 +74,10 @@ namespace Agility.ViewModels
         {
             if (_cache != null)
             {
-                this.InjectFrom(_cache);
+                // The model takes its snapshot back, and the chosen children are its own again.
+                _model.InjectFrom(_cache);
+                SelectedItems.Clear();
+                Model = _model;
                 _cache = null;
             }
         }

@@ -30,6 +30,16 @@ namespace Agility.ViewModels
         }
 
         public BindableCollection<SquadViewModel> Squads { get; }
+
+        /// <summary>
+        /// The Squads box's choice: the listed instance of the team's squad, none while the team
+        /// is in no squad.
+        /// </summary>
+        public SquadViewModel SelectedSquad
+        {
+            get => Squads.FirstOrDefault(s => s.Id == Squad.Id);
+            set => Squad = value;
+        }
         public BindableCollection<TeamPresentViewModel> TeamPresents { get; }
 
         public void FillFromWeb()
