@@ -55,7 +55,7 @@ namespace Hooker
                 // Random wander: direction drifts by up to 5 degrees a frame and moves only if the
                 // next spot is free of solids.
                 direction += rand.Next(-dirChange, dirChange);
-                direction %= 360;
+                direction = (direction % 360 + 360) % 360;
                 Vector2 subMove = subPosition + AGMath.DirectionVector(direction+rand.Next(-dirChange, dirChange)) * movspid;
 
                 if (!Hitbox.CollisionCheck<ObSolid>(hitbox, subMove.ToPoint(), Room.current.defaultCollisionLayer))
@@ -102,8 +102,8 @@ namespace Hooker
                 {
                     dash = false;
                     // Hitting a wall ends the dash and turns the wander direction to the negated
-                    // dash angle.
-                    direction = ((-goalDir) % 360);
+                    // dash angle, kept within 0..360.
+                    direction = ((-goalDir) % 360 + 360) % 360;
                 }
 
                 // The dash speeds up each frame: movspid times acc, starting at 0.07 and growing

@@ -44,11 +44,10 @@ namespace Hooker {
         }
 
         /// <summary>
-        /// The player argument is never stored; callers must set the player field themselves or the
-        /// first Update kills the hook.
+        /// Stores the owning player, without which the first Update kills the hook.
         /// </summary>
         public ObHook(ObPlayer player) : this() {
-            
+            this.player = player;
         }
 
         void Create() {

@@ -72,10 +72,11 @@ class SplitEmitter : ParticleEmitterPathed{
 			p.flipped = pathedParticle.flipped;
 			p.rotation = pathedParticle.rotation;
 			particles.Add(p);
-        }else{
-            // Trail copies fade linearly: at age 5 of maxAge 10, an alpha of 200 drops to 100.
+        }else if(particle.age > 0){
+            // Trail copies fade linearly: at age 5 of maxAge 10, an alpha of 200 drops to 100. The
+            // last alpha is (maxAge - age + 1) parts of the start alpha, and this scales it to (maxAge - age).
             particle.color = new Microsoft.Xna.Framework.Color((int)particle.color.R,(int)particle.color.G,(int)particle.color.B,
-                particle.color.A - (int)((float)particle.color.A * ((float)particle.age / (float)particle.maxAge)));
+                (int)Math.Round(particle.color.A * (particle.maxAge - particle.age) / (float)(particle.maxAge - particle.age + 1)));
 
 		}
 	}

@@ -31,10 +31,10 @@ namespace LevelContentPipeline
         /// </summary>
         public override PipeLevel Process(string fileName, ContentProcessorContext context)
         {
-            // FileMode.Open throws if the file is missing, and an exception before the Close call
-            // below leaves the stream open.
+            // FileMode.Open throws if the file is missing. The reader closes the stream also when a
+            // read throws.
             FileStream fs = new FileStream(fileName, FileMode.Open);
-            BinaryReader br = new BinaryReader(fs);
+            using BinaryReader br = new BinaryReader(fs);
 
             string name = br.ReadString();
             int width = br.ReadInt32();

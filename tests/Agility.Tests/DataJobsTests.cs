@@ -284,6 +284,9 @@ namespace Agility.Tests
             vm.Activate();
             vm.Save();
             Assert.Equal(("X", 2), (Client.GetSquads().Single().Name, Client.GetSquads().Single().Teams.Count));
+            // Another model set on the screen brings only its own members.
+            vm.Model = new SquadModel();
+            Assert.Empty(vm.SelectedItems);
         }
 
         // 5. RunsViewModel.NewRun / EditActiveRun open RunEditViewModel; PasteParameters and
@@ -301,6 +304,11 @@ namespace Agility.Tests
             vm.PointRanked = true;
             vm.PointPattern = "5,3,1";
             Assert.ThrowsAny<ArgumentException>(() => vm.PointPattern = "5,3,");
+            var changed = new List<string>();
+            vm.PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+            vm.PointEO = true;
+            Assert.True(vm.IsValid && changed.Contains(nameof(vm.IsValid)), "the cleared pattern takes its error along");
+            vm.PointPattern = "5,3,1";
             vm.Save(true);
             var runs = Client.GetRuns();
             Assert.Equal(new[] { RunSize.S, RunSize.M, RunSize.L }, runs.Select(r => r.Size).OrderBy(s => s));

@@ -159,6 +159,21 @@ namespace Agility.Tests
                 Assert.Contains(part, html);
         }
 
+        /// <summary>The run's lists need one selected run: with none or several, nothing is shown.</summary>
+        [Fact]
+        public void RunListsNeedOneSelectedRun()
+        {
+            var runs = Open(new RunsViewModel());
+            foreach (var selected in new[] { new RunModel[0], new[] { _f.AgilityRun, _f.SquadRun } })
+            {
+                runs.ActiveRuns = selected.Select(r => new RunViewModel(r)).ToList();
+                runs.ShowStartList();
+                runs.ShowWritingList();
+                runs.PrintResults();
+                Assert.Null(_shown);
+            }
+        }
+
         [Fact]
         public void ResultsAreRenderedAgainWhenAResultChanges()
         {

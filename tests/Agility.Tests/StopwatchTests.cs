@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Agility.Models;
@@ -88,6 +89,46 @@ namespace Agility.Tests
             Assert.Equal(milliseconds, data.Milliseconds);
             Assert.Equal(mistakes, data.Mistakes);
             Assert.Equal(refusals, data.Refusals);
+        }
+
+        [Fact]
+        public void LastResultSoonAfterAnotherIsPublished()
+        {
+            Connect(StopwatchType.CUSTOM, PortEnd);
+
+            StopwatchDataModel data = null;
+            using (var device = new FileStream(DeviceEnd, FileMode.Open, FileAccess.Write))
+            {
+                for (int i = 0; i < 20 && data == null; i++)
+                {
+                    device.Write(Encoding.Latin1.GetBytes("\n1000,0,0\n"));
+                    device.Flush();
+                    _received.TryTake(out data, 250);
+                }
+                // The final result follows at once, well within 100 ms of the one published.
+                device.Write(Encoding.Latin1.GetBytes("\n2000,1,0\n"));
+                device.Flush();
+            }
+            while (_received.TryTake(out var next, 1000))
+            {
+                data = next;
+            }
+
+            Assert.Equal((2000, 1), (data.Milliseconds, data.Mistakes));
+        }
+
+        /// <summary>Disconnect ends the retrying on a port that is not there.</summary>
+        [Fact]
+        public void DisconnectStopsOpeningAMissingPort()
+        {
+            Connect(StopwatchType.CUSTOM, Path.Combine(_dir, "missing"));
+            var stopwatch = StopwatchProvider.Stopwatch;
+            Thread.Sleep(600);
+
+            stopwatch.Disconnect();
+
+            var thread = (Thread)stopwatch.GetType().GetField("_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(stopwatch);
+            Assert.True(thread.Join(2000), "the opening thread ended");
         }
 
         [Theory]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Hooker;
 using Microsoft.Xna.Framework;
 using Talvitia;
@@ -58,10 +60,26 @@ namespace Game.Tests
             throw new Exception("Exit did not close the game");
         }
 
+        /// <summary>The pickup's trail copies fade linearly from their first alpha to nothing over their 20 updates.</summary>
+        static IEnumerable TrailFades(Driver d)
+        {
+            var particles = (List<Particle>)typeof(ParticleEmitter).GetField("particles", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(Room.current.InstanceGetFirst<SplitEmitter>());
+            Particle trail = null;
+            int start = 0;
+            return Seq(
+                d.Until(() => (trail = particles.Where(p => !(p is ParticlePathed) && p.age == 1).OrderByDescending(p => p.color.A).FirstOrDefault()) != null, "a trail copy"),
+                Check(() => start = trail.color.A),
+                d.Until(() => trail.age >= 11, "ten more updates"),
+                Check(() => Assert.True(Math.Abs(trail.color.A - start * (21 - trail.age) / 20.0) <= 3, $"alpha {trail.color.A} of {start} at age {trail.age}")));
+        }
+
         public static IEnumerator MoveJumpHook(Driver d)
         {
             foreach (object o in Play(d)) yield return o;
             int startY = Player.position.Y;
+            foreach (object o in d.Hold("d", () => GamemanHooker.triggers.hook, "hookshot pickup")) yield return o;
+            foreach (object o in TrailFades(d)) yield return o;
             foreach (object o in WalkTo(d, 2368)) yield return o;
             Assert.True(GamemanHooker.triggers.hook, "hookshot picked up");
             foreach (object o in d.Hold("space", () => Player.position.Y < startY - 10, "jump")) yield return o;
@@ -88,13 +106,20 @@ namespace Game.Tests
         public static IEnumerator Triggers(Driver d)
         {
             foreach (object o in Play(d)) yield return o;
+            foreach (object o in d.Hold("d", () => AGSound.currentTrackName != null, "music trigger")) yield return o;
+            Assert.True(AGSound.bgmPlaying, "the music starts at its trigger");
             foreach (object o in WalkTo(d, 2300)) yield return o;
             Assert.True(ObTextTrigger.triggers[0]);
             Assert.Equal("bgm", AGSound.currentTrackName);
             Assert.Equal(GamemanHooker.blendCaveForeground, GamemanHooker.blendForeground);
+            // A persistent instance made on the default layer (-1) goes along to the new room.
+            GameObject kept = Room.current.InstanceCreate<GameObject>(2300, 2336);
+            kept.persist = true;
             foreach (object o in d.Hold("a", () => Room.GetCurrentIndex() == 1, "teleport to RoomMain")) yield return o;
             foreach (object o in d.Until(() => Player.position == new Point(2200, 2336), "arrival in RoomMain")) yield return o;
             Assert.Equal("RoomMain", Room.current.name);
+            Assert.Equal(Room.current.defaultSpriteLayer, kept.layer);
+            Assert.Contains(kept, Room.current.instances);
         }
 
         public static IEnumerator PauseMenu(Driver d)

@@ -62,7 +62,6 @@ namespace Agility
             new Breed(9, "III", "Bedlington terier"),
             new Breed(10, "III", "Border terier"),
             new Breed(11, "III", "Bullterier"),
-            new Breed(11, "III", "Bullterier"),
             new Breed(11, "III", "Miniaturní bullterier"),
 
             new Breed(12, "III", "Foxterier hladkosrstý"),
@@ -397,7 +396,7 @@ namespace Agility
             new Breed(320, "VII", "Slovenský ohař hrubosrstý"),
             new Breed(321, "I", "Malorský ovčák"),
             new Breed(322, "VI", "Velký francouzsko-anglický trikolorní honič"),
-            new Breed(323, "V", "Velký francouzsko-anglický bílo-černý honič"),
+            new Breed(323, "VI", "Velký francouzsko-anglický bílo-černý honič"),
             new Breed(324, "VI", "Velký francouzsko-anglický bílo-oranžový honič"),
             new Breed(325, "VI", "Francouzsko-anglický honič de Petite Venerie"),
             new Breed(326, "I", "Jihoruský ovčák"),

@@ -19,11 +19,11 @@ namespace Agility
         /// The entries are written in Czech alphabetical order (Č after C, Ř after R, Š after S, Ch
         /// after H) so that they are easy to read and maintain, but the OrderBy at the end re-sorts
         /// them by code. Callers therefore see "AD" (Andorra) first and "ZW" (Zimbabwe) last, not
-        /// Afghánistán first. The sort on codes is ordinal-independent only in the sense that all
-        /// codes are two upper-case ASCII letters, so culture rules don't move them. Adding a
-        /// country anywhere in the block is enough: its place in the result comes from its code
-        /// alone. OrderBy is a stable sort, so two entries sharing a code would keep their written
-        /// order relative to each other; nothing here checks codes for uniqueness.
+        /// Afghánistán first. The sort on codes is ordinal, so culture rules (Czech CH after H)
+        /// don't move them. Adding a country anywhere in the block is enough: its place in the
+        /// result comes from its code alone. OrderBy is a stable sort, so two entries sharing a code
+        /// would keep their written order relative to each other; nothing here checks codes for
+        /// uniqueness.
         /// </summary>
         private static readonly List<Country> _data = new List<Country>
         {
@@ -276,6 +276,6 @@ namespace Agility
             new Country("Zambie", "ZM"),
             new Country("Západní Sahara", "EH"),
             new Country("Zimbabwe", "ZW"),
-        }.OrderBy(j => j.Code).ToList();
+        }.OrderBy(j => j.Code, System.StringComparer.Ordinal).ToList();
     }
 }

@@ -94,13 +94,11 @@ namespace Agility
                                     }
                                 }
                                 break;
-                            // Reset clears only the pane that holds the first document found;
-                            // documents in other panes stay.
+                            // Reset clears every document pane, floating ones included.
                             case NotifyCollectionChangedAction.Reset:
-                                var document = dm.Layout.Descendents().OfType<LayoutDocument>().FirstOrDefault();
-                                if (document != null)
+                                foreach (var pane in dm.Layout.Descendents().OfType<LayoutDocumentPane>().ToList())
                                 {
-                                    (document.Parent as LayoutDocumentPane).Children.Clear();
+                                    pane.Children.Clear();
                                 }
                                 break;
                         }

@@ -128,7 +128,7 @@ namespace Agility
             new Judge("Leandro","Ferrante",         "IT"),
             new Judge("Mathis","Hartley",           "FR"),
             new Judge("Albin T.","Weidemann",       "DE"),
-            new Judge("Pelle","Åkesson",            "SW"),
+            new Judge("Pelle","Åkesson",            "SE"),
             new Judge("Rhys","Fairbairn",           "GB"),
             new Judge("Silvester","Kováčik",        "SK"),
             new Judge("Tobias","Vermeiren",         "BE"),

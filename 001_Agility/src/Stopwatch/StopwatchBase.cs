@@ -20,12 +20,13 @@ namespace Stopwatch
         public volatile StopwatchDataModel Data;
         protected Thread _thread;
         private long _lastEventRaisedTime; // in ms
+        private Timer _pendingPublish;
 
         protected StopwatchBase(string port)
         {
-            // Opening retries forever, so it runs on its own thread to keep the constructor from
-            // blocking.
-            _thread = new Thread(() => Open(port));
+            // Opening retries until Disconnect, so it runs on its own thread to keep the constructor
+            // from blocking, and in the background so it never keeps the program from exiting.
+            _thread = new Thread(() => Open(port)) { IsBackground = true };
             _thread.Start();
         }
 
@@ -51,9 +52,9 @@ namespace Stopwatch
         {
             _port = new SerialPort(portname, 9600, Parity.None, 8, StopBits.One);
             _port.DataReceived += DataReceived;
-            // Retries every 500 ms until the port opens; open failures are swallowed and the loop
-            // has no exit otherwise.
-            while (!_port.IsOpen)
+            // Retries every 500 ms until the port opens or Disconnect is called; open failures are
+            // swallowed. A port opened while Disconnect ran is closed again.
+            while (!_shouldStop && !_port.IsOpen)
             {
                 try
                 {
@@ -61,6 +62,10 @@ namespace Stopwatch
                 }
                 catch { }
                 Thread.Sleep(500);
+            }
+            if (_shouldStop && _port.IsOpen)
+            {
+                _port.Close();
             }
         }
 
@@ -77,15 +82,29 @@ namespace Stopwatch
             long currTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
 
             // Strict greater-than: results are published only when more than 100 ms have passed;
-            // the latest Data is sent, not each parsed result.
+            // the latest Data is sent, not each parsed result. A result parsed sooner is sent
+            // 100 ms later, unless a newer one comes first, so the last one is never lost.
             if (currTime - _lastEventRaisedTime > EVENT_FREQ_MS)
             {
+                _pendingPublish?.Change(Timeout.Infinite, Timeout.Infinite);
                 if (Data != null)
                 {
                     EventAggregationProvider.EventAggregator.Publish(new StopwatchData(Data));
                 }
                 // Time is updated even when Data is null, so the next publish still waits 100 ms.
                 _lastEventRaisedTime = currTime;
+            }
+            else
+            {
+                _pendingPublish ??= new Timer(_ =>
+                {
+                    if (!_shouldStop && Data != null)
+                    {
+                        EventAggregationProvider.EventAggregator.Publish(new StopwatchData(Data));
+                        _lastEventRaisedTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
+                    }
+                });
+                _pendingPublish.Change(EVENT_FREQ_MS, Timeout.Infinite);
             }
         }
 

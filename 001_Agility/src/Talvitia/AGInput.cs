@@ -47,13 +47,16 @@ namespace Talvitia
 			get { return mouseEmulationBool;}
 			set
 			{
-				// The emulated position is seeded from the real cursor only on an off-to-on
-				// switch, so turning emulation on again while it is already on keeps the current
-				// position.
+				// The emulated position is seeded from the real cursor, in camera space, only on
+				// an off-to-on switch, so turning emulation on again while it is already on keeps
+				// the current position. Movement is measured from where the cursor is then.
 				if (!mouseEmulationBool)
 				{
 					if (value)
-						mousePos = Mouse.GetState().Position.ToVector2();
+					{
+						mousePos = MouseGetPosition().ToVector2();
+						msLastPos = Mouse.GetState().Position;
+					}
 				}
 				mouseEmulationBool = value;
 			}

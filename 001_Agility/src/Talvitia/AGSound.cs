@@ -130,9 +130,8 @@ namespace Talvitia
             currentTrack = tracks[identifier].soundEffect.CreateInstance();
             currentTrackName = identifier;
             currentTrack.IsLooped = doLoop;
-            // The new track is created and configured but not started here. A later PlayBGM call
-            // with no identifier or the same name starts it.
             currentTrack.Volume = tracks[currentTrackName].volume * masterVolume * bgmvl;
+            currentTrack.Play();
 			// A negative volume leaves bgmVolume unchanged. Otherwise the setter clamps it and
 			// reapplies it to the track.
 			if (volume >= 0)

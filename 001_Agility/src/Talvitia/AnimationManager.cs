@@ -66,7 +66,7 @@ namespace Talvitia
 			{
 				float returnValue = 0;
 				if(currentAnimation!=null)
-					returnValue = ((float)frame/(float)sprite.frames) + (counter/sprite.frames);
+					returnValue = counter/sprite.frames;
 				return returnValue;
 			}
 		}
@@ -90,10 +90,10 @@ namespace Talvitia
 					ended = false;
 					counter = 0;
 					changed = true;
-					// A transition is looked up on the target animation under its own name, and
-					// only when some animation was already active.
+					// A transition is looked up on the animation being left, under the target's
+					// name, and only when some animation was already active.
 					if(currentAnimation!=null)
-						currentAnimation = animations[animationName].GetTransition(animationName);
+						currentAnimation = currentAnimation.GetTransition(animationName);
 					if(currentAnimation==null)
 						currentAnimation = animations[animationName];
 					// A change consumes the call; the counter starts advancing on the next call.

@@ -301,6 +301,8 @@ namespace Talvitia
         public override void Destroy()
         {
             Clear();
+            renderTarget?.Dispose();
+            renderTarget = null;
         }
     }
 }

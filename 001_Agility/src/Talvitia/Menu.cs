@@ -66,7 +66,7 @@ namespace Talvitia
             else
             {
                 // Without a custom handler, cancel returns to ParentMenu or exits the manager.
-                // This requires Manager to be set.
+                // Without a manager it does nothing.
                 this.onCancel = DefaultCancel;
             }
             if (onDraw != null)
@@ -136,11 +136,11 @@ namespace Talvitia
                     if (AGInput.KeyPressed(Positive))
                     {
                         selected++;
-                        // Wraps from the last item to the first. With no items, the selection
-                        // stays at 0.
+                        // Wraps from the last item to the first. With no items, nothing is
+                        // selected.
                         if (selected >= menuItems.Count)
                         {
-                            selected = 0;
+                            selected = menuItems.Count > 0 ? 0 : -1;
                         }
                     }
                     if (AGInput.KeyPressed(Negative))
@@ -196,14 +196,14 @@ namespace Talvitia
         /// </summary>
         private void DefaultCancel(object sender, EventArgs e)
         {
-            // The sender must be a Menu that has a Manager.
+            // The sender must be a Menu; one without a Manager has nothing to return to.
             Menu menu = sender as Menu;
             if (menu.ParentMenu != null)
             {
-                menu.Manager.SetCurrent(menu.ParentMenu.Name);
+                menu.Manager?.SetCurrent(menu.ParentMenu.Name);
                 return;
             }
-            menu.Manager.Exit();
+            menu.Manager?.Exit();
         }
     }
 }

@@ -197,8 +197,8 @@ namespace Talvitia
                     for (int i = 0; i < keptInstances.Count(); i++)
                     {
                         // Reads the old room's layers, so this has to run before anything rebuilds
-                        // or clears them.
-                        string keptLayerName = oldRoom.layers[keptInstances[i].layer].name;
+                        // or clears them. The default layer -1 has no name there.
+                        string keptLayerName = keptInstances[i].layer >= 0 ? oldRoom.layers[keptInstances[i].layer].name : null;
 
                         keptInstances[i].layer = current.defaultSpriteLayer;
 
@@ -471,8 +471,8 @@ namespace Talvitia
         public bool InstanceDestroy(int instance)
         {
             // Only the upper bound is checked; a negative index throws. An already destroyed slot
-            // holds null and throws here.
-            if (instances.Count() > instance) //Search the room for the instance
+            // holds null and gives false.
+            if (instances.Count() > instance && instances[instance] != null) //Search the room for the instance
             {
                 instances[instance].DDestroy?.Invoke();
                 instances[instance] = null;

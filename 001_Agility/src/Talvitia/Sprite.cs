@@ -109,8 +109,10 @@ namespace Talvitia
             Texture2D texture = new Texture2D(AGTalvitia.talvitia.GraphicsDevice, renderTarget.Width, renderTarget.Height);
             texture.SetData(data);
 
-            // Cached collision maps for this identifier are not cleared here, so an earlier map
-            // stays in use.
+            // Collision maps cached for this identifier belong to the old image, so they are
+            // dropped and built again from the new one on request.
+            collisionMaps.Remove(identifier);
+            flippedCollisionMaps.Remove(identifier);
             if (textures.ContainsKey(identifier))
             {
                 textures[identifier].Dispose();

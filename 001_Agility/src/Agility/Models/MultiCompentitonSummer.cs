@@ -39,6 +39,7 @@ namespace Agility.Models
             // Database.Instance already has open.
             db.Init(fileName);
             var p = db.GetParams();
+            db.Close();
             return new CompetitionToSum
             {
                 DisplayName = p.CompetitionName,
@@ -76,7 +77,7 @@ namespace Agility.Models
                 var first = runGroup.First();
                 var fileNameBase = $"{first.Run.Style.Description()} {first.Run.Size.Description()}" +
                     ( first.Run.Variant == RunVariant.Separate
-                        ? $"{first.Run.Category.ToString()}"
+                        ? $" {first.Run.Category.ToString()}"
                         : "");
                 var report = GetSumHTML(title, fileNameBase, runGroup, sum);
                 sumReports.Add(report);

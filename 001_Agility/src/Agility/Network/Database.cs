@@ -82,6 +82,7 @@ namespace Agility.Network
 
             instances.Dispose();
             instances = null;
+            _connection.Dispose();
         }
 
         public void Create(string file, DateTime dateFrom, DateTime dateTo, string name, string printLanguage)
@@ -377,7 +378,7 @@ namespace Agility.Network
             var results = new List<ComputedSquadResultModel>();
             foreach (var squad in squads)
             {
-                var res = rawResults.FindAll(r => r.Team.Squad.Id == squad.Id).ToList();
+                var res = rawResults.FindAll(r => r.Team.SquadId == squad.Id).ToList();
                 var result = new ComputedSquadResultModel { Squad = squad, Results = res };
 
                 // Only the first three results by rank count toward the squad. Disqualified ones

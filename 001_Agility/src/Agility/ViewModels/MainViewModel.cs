@@ -27,6 +27,8 @@ namespace Agility.ViewModels
             // Subscribing here makes this shell the receiver of every ShowViewModel message
             // published by the child screens.
             EventAggregationProvider.EventAggregator.Subscribe(this);
+            // The menu holds the open screens' entries, so it is read again whenever they change.
+            Items.CollectionChanged += (s, e) => NotifyOfPropertyChange(() => MenuItems);
         }
 
         public override string DisplayName
@@ -49,8 +51,7 @@ namespace Agility.ViewModels
         }
 
         /// <summary>
-        /// Built fresh on every read, so the menu only changes once the view is told to re-read it
-        /// after Items changes.
+        /// Built fresh on every read; the view is told to re-read it whenever Items changes.
         /// </summary>
         public List<MenuDefinition> MenuItems => MenuDefinitionList.Merge(
             DefaultMenuItems,

@@ -349,6 +349,8 @@ namespace Agility.ViewModels
             {
                 // Typing a pattern always switches EO off, even when the text is unchanged.
                 _run.PointEO = false;
+                NotifyOfPropertyChange(() => PointEO);
+                NotifyOfPropertyChange(() => PointRankedAndNotEO);
                 // Valid points pattern is a non-empty sequence of at least two numbers, separated by commas, ending in a number and no comma.
                 Validate(() => PointPattern,
                     () => System.Text.RegularExpressions.Regex.Match(value ?? "", @"^(\d+,)+\d+$").Success);
@@ -359,9 +361,7 @@ namespace Agility.ViewModels
                 }
 
                 _run.PointPattern = value;
-                NotifyOfPropertyChange(() => PointEO);
                 NotifyOfPropertyChange(() => PointPattern);
-                NotifyOfPropertyChange(() => PointRankedAndNotEO);
             }
         }
         

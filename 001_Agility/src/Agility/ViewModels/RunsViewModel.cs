@@ -294,11 +294,12 @@ namespace Agility.ViewModels
 
         public void PrintResults()
         {
-            ShowResults();
+            ShowResults(true);
         }
 
         public void ShowWritingList(bool print = false)
         {
+            if (ActiveRun == null) return;
             int runId = (int) ActiveRun.Id;
 
             Screen browserVm;
@@ -341,12 +342,14 @@ namespace Agility.ViewModels
 
         public void EditResults()
         {
+            if (ActiveRun == null) return;
             var message = new ShowViewModel(new WritingListViewModel(ActiveRun));
             EventAggregationProvider.EventAggregator.Publish(message);
         }
 
         public void ShowStartList(bool print = false)
         {
+            if (ActiveRun == null) return;
             int runId = (int) ActiveRun.Id;
             
             Screen browserVm;

@@ -58,7 +58,8 @@ namespace Agility.ViewModels
             set
             {
                 _model = value;
-                SelectedItems.AddRange(_model.Children);
+                SelectedItems.Clear();
+                SelectedItems.AddRange(_model.Children ?? new System.Collections.Generic.List<TR>());
                 NotifyPropChange();
             }
         }
@@ -76,7 +77,6 @@ namespace Agility.ViewModels
             {
                 // The model takes its snapshot back, and the chosen children are its own again.
                 _model.InjectFrom(_cache);
-                SelectedItems.Clear();
                 Model = _model;
                 _cache = null;
             }

@@ -51,13 +51,20 @@ namespace Agility.ViewModels
 			}
 		}
 
+		private readonly object _grabLock = new object();
+
+		/// <summary>
+		/// Refetches run one at a time, so the last one to read also sets the list last.
+		/// </summary>
 		private void GrabSquads()
 		{
-			var squads = Services.Client.GetSquads().Select(squad => new SquadViewModel(squad)).ToList();
-			// The collection is replaced rather than cleared, so the property notification below
-			// is what makes bound views pick up the new list.
-			Squads = new ObservableCollection<SquadViewModel>(squads);
-			NotifyOfPropertyChange(() => Squads);
+			lock (_grabLock) {
+				var squads = Services.Client.GetSquads().Select(squad => new SquadViewModel(squad)).ToList();
+				// The collection is replaced rather than cleared, so the property notification below
+				// is what makes bound views pick up the new list.
+				Squads = new ObservableCollection<SquadViewModel>(squads);
+				NotifyOfPropertyChange(() => Squads);
+			}
 		}
 
 		public void Handle(TeamsChangedEvent message)

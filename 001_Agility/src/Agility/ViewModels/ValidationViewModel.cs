@@ -114,10 +114,11 @@ namespace Agility.ViewModels
             var key = GetPropertySymbol(property);
 
             // Raises a change only for a property that was marked invalid, so its binding re-reads
-            // and drops the error.
+            // and drops the error, and IsValid is read again.
             if(InvalidProperties.Remove(key))
             {
                 NotifyOfPropertyChange(property);
+                NotifyOfPropertyChange(() => IsValid);
             }
         }
     }

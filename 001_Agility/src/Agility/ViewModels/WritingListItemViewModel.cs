@@ -26,14 +26,18 @@ namespace Agility.ViewModels
             // Saves off the UI thread so that typing a result does not wait on the network.
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                // Random is shared across pool threads, which run in parallel and are not
-                // synchronised, so two tokens can collide. The token is published before the
-                // request so that a listener can match the server's answer to this item.
-                var token = _random.Next();
-                EventAggregationProvider.EventAggregator.Publish(new TokenAddedEvent<WritingListItemViewModel>(this, token));
-                // Sends ListItemModel.Result as it is when the work item runs, not as it was when
-                // queued, so rapid edits may send later values.
-                Client.SaveResult(ListItemModel.Result, token);
+                // One save of this row at a time: each reads the result only once the one before
+                // has been sent, so the last to run sends the newest values, and Random is never
+                // used by two threads at once. The token is published before the request so that
+                // a listener can match the server's answer to this item.
+                lock (_random)
+                {
+                    var token = _random.Next();
+                    EventAggregationProvider.EventAggregator.Publish(new TokenAddedEvent<WritingListItemViewModel>(this, token));
+                    // Sends ListItemModel.Result as it is when the work item runs, not as it was
+                    // when queued, so rapid edits may send later values.
+                    Client.SaveResult(ListItemModel.Result, token);
+                }
             });
         }
 

@@ -72,9 +72,9 @@ namespace Agility.Models.Secondary
 
 
             try {
-                // Uses the default UTF-8 writer and overwrites the file. If the write fails, the
-                // file is left unclosed.
-                var file = new StreamWriter(filename);
+                // Uses the default UTF-8 writer and overwrites the file. The file is closed also
+                // when the write fails.
+                using var file = new StreamWriter(filename);
                 file.WriteLine(output);
                 file.Close();
                 return true;

@@ -93,7 +93,7 @@ namespace Agility.Models.Secondary
 
             try
             {
-                var file = new StreamWriter(filename);
+                using var file = new StreamWriter(filename);
                 file.WriteLine(sb);
                 file.Close();
             }
