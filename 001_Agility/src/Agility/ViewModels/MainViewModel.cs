@@ -71,10 +71,6 @@ namespace Agility.ViewModels
             Items.Add(new RunsViewModel());
             Items.Add(new SquadsViewModel());
             Items.Add(new SumsViewModel());
-
-            // The menus of the four child screens exist only after they are added, so the menu
-            // must be refreshed after the Adds.
-            NotifyOfPropertyChange(() => MenuItems);
             ActivateItem(teamsVm);
         }
 
