@@ -114,11 +114,11 @@ namespace LevelContentPipeline
             // A layer that is neither type writes nothing, not even a type tag.
             foreach(PipeLayer layer in value.layers) {
                 if (layer is PipeObjectLayer) {
-                    PipeObjectLayer player = (PipeObjectLayer)layer;
+                    PipeObjectLayer objectLayer = (PipeObjectLayer)layer;
                     output.Write(0); //0 for Objects
-                        output.Write(player.name);
-                        output.Write(player.objects.Count);
-                        foreach(PipeObject obj in player.objects) {
+                        output.Write(objectLayer.name);
+                        output.Write(objectLayer.objects.Count);
+                        foreach(PipeObject obj in objectLayer.objects) {
                             output.Write(obj.index);
                             output.Write(obj.X);
                             output.Write(obj.Y);
@@ -126,20 +126,20 @@ namespace LevelContentPipeline
                         }
                 }
                 if(layer is PipeTileLayer) {
-                    PipeTileLayer player = (PipeTileLayer)layer;
+                    PipeTileLayer tileLayer = (PipeTileLayer)layer;
                     output.Write(1); //1 for Tile
-                        output.Write(player.name);
-                        output.Write(player.texturePath);
-                        output.Write(player.tileWidth);
-                        output.Write(player.tileHeight);
+                        output.Write(tileLayer.name);
+                        output.Write(tileLayer.texturePath);
+                        output.Write(tileLayer.tileWidth);
+                        output.Write(tileLayer.tileHeight);
                         // The tile layer's width and height are grid sizes in tiles. The reader
                         // passes them back as tileGridWidth and tileGridHeight.
-                        output.Write(player.width);
-                        output.Write(player.height);
+                        output.Write(tileLayer.width);
+                        output.Write(tileLayer.height);
                         // The length is written before the values, so the reader can size the
                         // array before filling it.
-                        output.Write(player.tileGrid.Length);
-                        foreach(int i in player.tileGrid) {
+                        output.Write(tileLayer.tileGrid.Length);
+                        foreach(int i in tileLayer.tileGrid) {
                             output.Write(i);
                         }
                 }

@@ -239,14 +239,14 @@ namespace LevelContentPipeline {
                             if(gettingVar) {
                                 if (output[a] == ')') {
                                     if (partCntr == 0) {
-                                        layerName = string.Copy(current);
+                                        layerName = current;
                                         partCntr++;
                                     } else {
                                         // With three fields the last one is Y. With four, Y was
                                         // set at the third comma and the last field becomes the
                                         // custom string.
                                         if(cntr == 2) Y = Convert.ToInt32(current);
-                                        else custom = string.Copy(current);
+                                        else custom = current;
                                         PipeObject obj = new PipeObject(index, X, Y);
                                         obj.customString = custom;
                                         objects.Add(obj);
@@ -312,7 +312,6 @@ namespace LevelContentPipeline {
 
                         string current = "";
                         gettingVar = false;
-                        int tileGridSize = 0;
                         int cntr = 0,
                             partCntr = 0,
                             tileGridWidth = 0,
@@ -328,13 +327,13 @@ namespace LevelContentPipeline {
                                 if(output[a] == ')') {
                                     switch(partCntr) {
                                         case 0:
-                                            layerName = string.Copy(current);
+                                            layerName = current;
                                             break;
                                         case 1:
                                             tileHeight = Convert.ToInt32(current);
                                             break;
                                         case 2:
-                                            texPath = string.Copy(current);
+                                            texPath = current;
                                             // The grid size comes from the Width and Height
                                             // already parsed, so those keys must appear earlier in
                                             // the text. For example, a width of 330 with 32-pixel
