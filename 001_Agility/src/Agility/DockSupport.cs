@@ -60,7 +60,7 @@ namespace Agility
                                     var doc = new MyDocument() { Content = model };
                                     // A model is closeable unless it implements ICloseable and
                                     // reports false.
-                                    doc.CanClose = (model is ICloseable closure ? closure.IsCloseable() : true);
+                                    doc.CanClose = (model is ICloseable closeable ? closeable.IsCloseable() : true);
                                     ViewModelBinder.Bind(model, view, null);
                                     // New documents go into the first document pane found. If no
                                     // pane exists, the document is not added to the layout but is

@@ -20,7 +20,7 @@ namespace Agility
         /// </summary>
         protected override void OnClosed() {
             if (Content is IScreen screen) screen.TryClose();
-            if (Content is IDisposable closable) closable.Dispose();
+            if (Content is IDisposable disposable) disposable.Dispose();
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace Agility
                 LayoutDocumentPane parent = Parent as LayoutDocumentPane;
                 // If another document in the same pane is active, a merely selected tab here does
                 // not count as active.
-                bool isDragWindow = (parent == null ? false : parent.Children.Any(c => c.IsActive));
-                return (IsFloating || IsActive || (IsSelected && !isDragWindow));
+                bool paneHasActiveDocument = (parent == null ? false : parent.Children.Any(c => c.IsActive));
+                return (IsFloating || IsActive || (IsSelected && !paneHasActiveDocument));
             }
         }
 
