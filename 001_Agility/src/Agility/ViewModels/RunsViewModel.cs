@@ -219,11 +219,11 @@ namespace Agility.ViewModels
                 EditRun(new List<RunViewModel> { run });
         }
 
-        void EditRun(IEnumerable<RunViewModel> run)
+        void EditRun(IEnumerable<RunViewModel> runs)
         {
-            if (run != null)
+            if (runs != null)
             {
-                var vm = new RunEditViewModel(run);
+                var vm = new RunEditViewModel(runs);
                 WindowManagementProvider.WindowManager.ShowDialog(vm);
             }
         }

@@ -72,8 +72,8 @@ namespace Agility.ViewModels
 			// Offers teams in no squad (SquadId 0) plus this squad's own members, so a team cannot
 			// be picked for two squads. A new squad still has Id 0, so it sees only ungrouped
 			// teams.
-			var ungroupedTeams = Services.Client.GetTeams().Where(t => t.SquadId == 0 || t.SquadId == _model.Id);
-			_items = new ObservableCollection<TeamModel>(ungroupedTeams);
+			var availableTeams = Services.Client.GetTeams().Where(t => t.SquadId == 0 || t.SquadId == _model.Id);
+			_items = new ObservableCollection<TeamModel>(availableTeams);
 			NotifyOfPropertyChange(() => Items);
 		}
 

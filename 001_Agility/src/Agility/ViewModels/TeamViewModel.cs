@@ -29,9 +29,9 @@ namespace Agility.ViewModels
             EventAggregationProvider.EventAggregator.Subscribe(this);
         }
 
-        public TeamViewModel(TeamViewModel teamModel)
+        public TeamViewModel(TeamViewModel team)
         {
-            _team = (TeamModel)teamModel.TeamModel.Clone();
+            _team = (TeamModel)team.TeamModel.Clone();
 
             EventAggregationProvider.EventAggregator.Subscribe(this);
         }
