@@ -452,6 +452,6 @@ namespace Agility
             new Breed(0, "", "Evropský saňový pes"),
             new Breed(138, "I", "Pyrenejský ovčák s kr. srstí v obl."),
             new Breed(0, "", "Kříženec")
-            }.OrderBy(j => j.FullName).ToList();
+            }.OrderBy(b => b.FullName).ToList();
     }
 }

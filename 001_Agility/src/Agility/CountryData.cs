@@ -276,6 +276,6 @@ namespace Agility
             new Country("Zambie", "ZM"),
             new Country("Západní Sahara", "EH"),
             new Country("Zimbabwe", "ZW"),
-        }.OrderBy(j => j.Code, System.StringComparer.Ordinal).ToList();
+        }.OrderBy(c => c.Code, System.StringComparer.Ordinal).ToList();
     }
 }

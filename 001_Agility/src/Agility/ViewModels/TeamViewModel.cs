@@ -61,8 +61,8 @@ namespace Agility.ViewModels
             }
         }
 
-        public List<string> Breeds => BreedData.Breeds.Select(j => j.FullName).ToList();
-        public List<string> Countries => CountryData.Countries.Select(j => j.Code).ToList();
+        public List<string> Breeds => BreedData.Breeds.Select(b => b.FullName).ToList();
+        public List<string> Countries => CountryData.Countries.Select(c => c.Code).ToList();
 
         public bool ClubMember
         {
