@@ -47,8 +47,8 @@ namespace Talvitia
 						// Each instance's own volume factor is recovered by dividing by the old
 						// master and sound volumes, so this runs before mstrvl is updated. A silent
 						// master keeps none, so the instance takes the full factor PlaySound defaults to.
-						float i = mstrvl > 0 ? effect.Volume/mstrvl/sound.volume : 1;
-						effect.Volume = sound.volume*i*value;
+						float instanceFactor = mstrvl > 0 ? effect.Volume/mstrvl/sound.volume : 1;
+						effect.Volume = sound.volume*instanceFactor*value;
 					}
 				}
                 mstrvl = value;
