@@ -38,8 +38,8 @@ namespace Talvitia
 						return false;
 
 					// Only frame 0 is tested, whatever frame the instance shows.
-					var thatRect = thatSprite.GetFrame(0, ((IVisible)instance).flipped); ;
-					var thatTriangle = new Rectangle(toOffset, thatRect.Size);
+					var thatRect = thatSprite.GetFrame(0, ((IVisible)instance).flipped);
+					var thatBounds = new Rectangle(toOffset, thatRect.Size);
 
 					var thatCollisionMap = new bool[thatSprite.width * thatSprite.height];
 					thatSprite.GetCollisionMap(0, ref thatCollisionMap, ((IVisible)instance).flipped);
@@ -52,7 +52,7 @@ namespace Talvitia
 							(int)(position.Y + thisVector.Y * i)
 						);
 
-						if (thatTriangle.Contains(checkPos))
+						if (thatBounds.Contains(checkPos))
 						{
 							var calibratedCheckPos = checkPos - toOffset;
 							var index = calibratedCheckPos.Y * thatSprite.width + calibratedCheckPos.X;
