@@ -28,12 +28,12 @@ namespace Talvitia
         /// Index selected before the last assignment to selected. -1 means nothing is selected.
         /// </summary>
         public int previous = -1;
-        private int sl;
+        private int selectedIndex;
 
         /// <summary>
         /// The currently selected item.
         /// </summary>
-        public int selected { get { return sl; } set { previous = sl; sl = value; } }
+        public int selected { get { return selectedIndex; } set { previous = selectedIndex; selectedIndex = value; } }
         /// <summary>
         /// Transition progress: 0 is hidden and 1 is fully shown. MenuManager moves it by
         /// enterSpeed and exitSpeed each update.
