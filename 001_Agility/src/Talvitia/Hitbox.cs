@@ -49,9 +49,9 @@ namespace Talvitia
                         for (int y = 0; y < frame.Height; y++)
                         {
                             // Collision map indices are row-major using the frame width.
-                            int colormapIndex = y * frame.Width + x;
+                            int colmapIndex = y * frame.Width + x;
 
-                            bool collided = colmap[colormapIndex] && thisHitbox.Contains(new Point(x, y) + origin);
+                            bool collided = colmap[colmapIndex] && thisHitbox.Contains(new Point(x, y) + origin);
 
                             if (collided)
                             {
