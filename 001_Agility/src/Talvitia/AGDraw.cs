@@ -52,11 +52,11 @@ namespace Talvitia
 		public static Color alphaBlend(this Color color1, Color color2)
 		{
 			// Only the RGB channels go into the lerp; alpha is handled separately below.
-			Microsoft.Xna.Framework.Color s  = new Microsoft.Xna.Framework.Color((int)color1.R,(int)color1.G,(int)color1.B);
-			Microsoft.Xna.Framework.Color d  = new Microsoft.Xna.Framework.Color((int)color2.R,(int)color2.G,(int)color2.B);
+			Color s  = new Color(color1.R,color1.G,color1.B);
+			Color d  = new Color(color2.R,color2.G,color2.B);
 			// The source's alpha weights toward the source color. With color1.A = 255 the result
 			// is entirely color1's RGB, and with 0 it is entirely color2's.
-			Microsoft.Xna.Framework.Color final = Microsoft.Xna.Framework.Color.Lerp(d, s, color1.A/255f);
+			Color final = Color.Lerp(d, s, color1.A/255f);
 			// Alphas are summed and clamped. For example, 200 + 100 gives 255.
 			final.A = (byte)MathHelper.Clamp(color1.A + color2.A,0,255);
 			return final;
