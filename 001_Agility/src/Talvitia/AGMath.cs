@@ -19,8 +19,7 @@ namespace Talvitia
 			direction = DegreeToRadian(direction);
 			// This uses standard math orientation. In screen coordinates where Y grows downward,
 			// 90 gives (0, 1).
-			Vector2 vector = new Vector2((float)Math.Cos(direction), (float)Math.Sin(direction));
-			return vector;
+			return new Vector2((float)Math.Cos(direction), (float)Math.Sin(direction));
 		}
 		
 		/// <summary>

@@ -204,8 +204,7 @@ namespace Talvitia
         {
             // The sprite shares the camera's render target, so it changes when the camera redraws
             // or is resized.
-            Sprite spr = new Sprite(renderTarget, identifier, Point.Zero, 1, 1);
-            return spr;
+            return new Sprite(renderTarget, identifier, Point.Zero, 1, 1);
         }
     }
 }
