@@ -202,8 +202,8 @@ namespace Talvitia
 
         public Sprite ToSprite(string identifier)
         {
-            // The sprite shares the camera's render target, so it changes when the camera redraws
-            // or is resized.
+            // The sprite takes a copy of the render target's pixels, so a later redraw or resize of
+            // the camera does not change it.
             return new Sprite(renderTarget, identifier, Point.Zero, 1, 1);
         }
     }
