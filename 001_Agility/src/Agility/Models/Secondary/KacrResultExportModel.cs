@@ -46,10 +46,10 @@ namespace Agility.Models.Secondary
                 run.DisplayCategory,
                 times.Item2.ToString() // Max time
             };
-            var PassportConfig = Client.GetParams();
+            var competitionParams = Client.GetParams();
 
             // Formatted with the current culture, not the print culture.
-            segments.Add(PassportConfig.DateFrom.AddDays(run.Day-1).ToShortDateString());
+            segments.Add(competitionParams.DateFrom.AddDays(run.Day-1).ToShortDateString());
             segments.Add(run.Style.ToString());
             // A standard time of zero yields infinity or NaN rather than throwing, because this is
             // float division.
