@@ -13,9 +13,9 @@ namespace Agility.Utility
         public static void AddSizeCondition(this QueryBuilder sql, string fieldName, RunSize size)
         {
             // Throws KeyNotFoundException for a run size missing from sizeMappings.
-            var runSizes = SizeConfig.sizeMappings[size].Select(p => (int) p);
+            var dogSizes = SizeConfig.sizeMappings[size].Select(p => (int) p);
 
-            sql.Where(BuildSizeCondition(fieldName, runSizes));
+            sql.Where(BuildSizeCondition(fieldName, dogSizes));
         }
 
         /// <summary>
@@ -23,20 +23,20 @@ namespace Agility.Utility
         /// </summary>
         public static void AddSizeCondition(this QueryBuilder sql, string fieldName, Size size)
         {
-            var query = SizeConfig.sizeMappings
+            var runSizes = SizeConfig.sizeMappings
                        .Where(p => p.Value.Contains(size))
                        .Select(p => (int) p.Key);
 
-            sql.Where(BuildSizeCondition(fieldName, query));
+            sql.Where(BuildSizeCondition(fieldName, runSizes));
         }
 
         private static string BuildSizeCondition(string fieldName, IEnumerable<int> sizes)
         {
-            var q = sizes.Select(rs => String.Format("{0} == {1}", fieldName, rs));
+            var conditions = sizes.Select(size => String.Format("{0} == {1}", fieldName, size));
 
             // With no sizes this returns an empty string, which Where turns into "()", and that is
             // not valid SQL.
-            return string.Join(" OR ", q);
+            return string.Join(" OR ", conditions);
         }
     }
 }
