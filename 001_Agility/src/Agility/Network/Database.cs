@@ -566,7 +566,7 @@ namespace Agility.Network
             }
             else
             {
-                query.Where("Teams.Category != 3");
+                query.Where("Teams.Category != {0}", (int)Category.V);
             }
             if (limitToSize.HasValue) query.Where("Teams.Size == {0}", (int)limitToSize.Value);
             // A Sizes limit here restricts teams to the sizes mapped to the run's size, on top of
