@@ -359,12 +359,12 @@ namespace Agility.Network
 
         private void ComputeRealOrder(IEnumerable<IHasSort> res)
         {
-            var o = 0;
+            var order = 0;
             foreach (var item in res)
             {
                 if (!item.Sort.Removed)
                 {
-                    item.RealOrder = ++o;
+                    item.RealOrder = ++order;
                 }
             }
         }
@@ -419,21 +419,21 @@ namespace Agility.Network
             var result = new Dictionary<int, List<T>>();
 
             var rank = 0;
-            // rs counts how many entries share the current rank, so after a tie the next rank
+            // sameRankCount counts how many entries share the current rank, so after a tie the next rank
             // skips ahead (1,1,3 style ranking). Ties are found with CompareTo, not by matching
             // penalties.
-            var rs = 1;
+            var sameRankCount = 1;
             T last = null;
             foreach (var r in results.Sorted())
             {
                 if (last == null || r.CompareTo(last) != 0)
                 {
-                    rank += rs;
-                    rs = 1;
+                    rank += sameRankCount;
+                    sameRankCount = 1;
                 }
                 else
                 {
-                    rs++;
+                    sameRankCount++;
                 }
 
                 if (!result.ContainsKey(rank)) result[rank] = new List<T>();
@@ -442,8 +442,8 @@ namespace Agility.Network
             }
             return result.SelectMany(kv =>
             {
-                var rd = new RankData { Rank = kv.Key, SameRankCount = kv.Value.Count };
-                return kv.Value.Select(r => (r, rd));
+                var rankData = new RankData { Rank = kv.Key, SameRankCount = kv.Value.Count };
+                return kv.Value.Select(r => (r, rankData));
             });
         }
 
@@ -1040,12 +1040,12 @@ namespace Agility.Network
             // that group. Start numbers run consecutively across all groups in size order.
             IEnumerable<TeamModel> newOrder = q.ThenBy(_ => rand.Next()).GroupBy(x => Tuple.Create(x.Size, useCategories ? (Category?)x.Category : null))
                 .Select(g => EnsureSpacing(g, minimumSpacing)).SelectMany(i => i);
-            int o = 1;
+            int startNum = 1;
             using (var t = DB.GetTransaction())
             {
                 foreach (var item in newOrder)
                 {
-                    item.StartNum = o++;
+                    item.StartNum = startNum++;
                     DB.Save(item);
                 }
                 t.Complete();
