@@ -42,17 +42,15 @@ namespace Agility.Utility
                 return "";
             }
 
-            var str = Properties.Resources.ResourceManager.GetString("RunInfoFormat", culture);
+            var runInfoFormat = Properties.Resources.ResourceManager.GetString("RunInfoFormat", culture);
             // The RunInfoFormat resource must use placeholders 0 to 4 in this order: min time, max
             // time, judge, length, hurdles.
-            var s = string.Format(str,
+            return string.Format(runInfoFormat,
                 minTime,
                 maxTime,
                 run.Judge,
                 run.Length,
                 run.Hurdles);
-
-            return s;
         }
     }
 }
