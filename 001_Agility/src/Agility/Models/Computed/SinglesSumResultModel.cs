@@ -17,7 +17,7 @@ namespace Agility.Models.Computed
         /// </summary>
         [Ignore]
         [JsonIgnore]
-        public (int points, int effDisq, double fixPen, double time, int penalty) EqualityKey
+        public (int points, int disqCount, double penalty, double time, int fixPenalty) EqualityKey
         {
             get
             {

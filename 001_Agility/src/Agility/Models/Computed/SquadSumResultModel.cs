@@ -15,7 +15,7 @@ namespace Agility.Models.Computed
         /// </summary>
         [Ignore]
         [JsonIgnore]
-        public (int effDisq, double fixPen, double time, Int32 penalty) EqualityKey
+        public (int effDisq, double penalty, double time, Int32 fixPenalty) EqualityKey
         {
             get
             {
