@@ -40,11 +40,11 @@ namespace Hooker
             if (activated)
             {
                 activated = false;
-                int num = 0;
+                int theme = 0;
                 // customString picks the theme: 0 intro, 1 cave, 2 speed. A failed parse leaves 0
                 // and selects the intro theme; other numbers change nothing.
-                int.TryParse(customString, out num);
-                switch(num)
+                int.TryParse(customString, out theme);
+                switch(theme)
                 {
                     case 0:
                         GamemanHooker.blendForeground = GamemanHooker.blendIntroForeground;
