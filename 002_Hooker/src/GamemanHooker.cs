@@ -465,7 +465,6 @@ namespace Hooker
         }
         void MainMenuOnItemDraw(object sender, MenuItemEventArgs e)
         {
-            int x;
             int diameter = 2;
             if (!(sender is MenuItem))
                 return;
@@ -485,7 +484,7 @@ namespace Hooker
             Rectangle totalArea = new Rectangle(e.menu.Bounds.Location + mItem.Bounds.Location, mItem.Bounds.Size);
             totalArea.Inflate((int)(diameter * mItem.Value), (int)(diameter * mItem.Value));
             object id = null;
-            switch(x = e.Index)
+            switch(e.Index)
             {
                 case 0:
                     id = "return";
