@@ -37,7 +37,7 @@ namespace Hooker
                 if (applyLayers.Contains(layers[i]))
                 {
                     Color[] cols = new Color[width * height];
-                    ((Texture2D)layers[i].renderTarget).GetData(cols);
+                    layers[i].renderTarget.GetData(cols);
                     for(int t = 0; t < cols.Length; t++)
                     {
                         if(cols[t].A != 0)
@@ -69,7 +69,7 @@ namespace Hooker
             // Outline pixels overwrite the result layer fully, alpha included; all other pixels
             // are written back unchanged.
             Color[] colors = new Color[width * height];
-            ((Texture2D)resultLayer.renderTarget).GetData(colors);
+            resultLayer.renderTarget.GetData(colors);
             for (int t = 0; t < doCol.Length; t++)
             {
                 if (doCol[t])
@@ -77,7 +77,7 @@ namespace Hooker
                     colors[t] = color;
                 }
             }
-            ((Texture2D)resultLayer.renderTarget).SetData(colors);
+            resultLayer.renderTarget.SetData(colors);
         }
     }
 }

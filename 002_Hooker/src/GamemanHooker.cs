@@ -861,7 +861,7 @@ namespace Hooker
 
                 replace[2, 0] = new Color(201,89,98);
                 replace[2, 1] = Color.Lerp(blendForeground,Color.White,0.3f);
-                ((LayerSprite)guiLayer).afterEffectsSprites.Add(new AfterEffectReplaceAdjustAlpha(replace));
+                guiLayer.afterEffectsSprites.Add(new AfterEffectReplaceAdjustAlpha(replace));
                 // Closing the pause manager ends the pause and resumes play on the same tick.
                 if (pauseMenuManager.active)
                     pauseMenuManager.Update();

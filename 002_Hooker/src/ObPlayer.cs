@@ -667,7 +667,7 @@ namespace Hooker
                         anim = "Move";
                         // Walk animation speed scales with speed: |vx| / 20 per frame, so 0.1 at
                         // top speed 2.
-                        drawDelay = 1f / (20f / ((float)Math.Abs(velocity.X)));
+                        drawDelay = 1f / (20f / Math.Abs(velocity.X));
                     }
                 }
                 if (groundState == GROUNDSTATE.rise)
