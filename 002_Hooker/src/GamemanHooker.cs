@@ -77,7 +77,7 @@ namespace Hooker
 
         public static int[] death = new int[2];
 
-        public static Point[] ds = new Point[2];
+        public static Point[] deathPositions = new Point[2];
         /// <summary>
         /// Window mode cycles 0, 1, 2 for windowed, borderless and fullscreen. The menu label in
         /// MainMenuOnItemDraw and DoFullscreenChanges both switch on these same three values.

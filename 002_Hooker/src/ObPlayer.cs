@@ -499,8 +499,8 @@ namespace Hooker
 
             GamemanHooker.death[0] = 1;
             GamemanHooker.death[1] = 67;
-            GamemanHooker.ds[0] = position;
-            GamemanHooker.ds[1] = AGTalvitia.talvitia.gameCamera.position;
+            GamemanHooker.deathPositions[0] = position;
+            GamemanHooker.deathPositions[1] = AGTalvitia.talvitia.gameCamera.position;
             subPosition = GamemanHooker.respawn;
 
             shadowEmitter.Clear();
@@ -727,7 +727,7 @@ namespace Hooker
 
                 if (respawnt >= 6)
                 {
-                    sprites[6].Draw(GamemanHooker.ds[0] + new Point(0, -33 + respawnt / 2), frame, Room.current.GetLayerIndexByName("TopObjectLayer"), Color.White, flipped);
+                    sprites[6].Draw(GamemanHooker.deathPositions[0] + new Point(0, -33 + respawnt / 2), frame, Room.current.GetLayerIndexByName("TopObjectLayer"), Color.White, flipped);
                 }
             }
             else
