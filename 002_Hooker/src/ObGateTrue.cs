@@ -61,9 +61,9 @@ namespace Hooker
             // and keeps the talk sound to animate the mouth.
             if(state == 0 && !GamemanHooker.triggers.discovered)
             {
-                Rectangle sb = new Rectangle(1248, 3200, 152, 63);
+                Rectangle discoveryArea = new Rectangle(1248, 3200, 152, 63);
                 // Assumes a player exists in the room; p is used without a null check.
-                if(sb.Contains(p.position))
+                if(discoveryArea.Contains(p.position))
                 {
                     GamemanHooker.triggers.discovered = true;
                     talk = AGSound.PlaySound("Creeptalk", 1.0f);
