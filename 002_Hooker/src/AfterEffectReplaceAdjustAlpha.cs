@@ -19,13 +19,13 @@ namespace Hooker
         {
             for (int c = 0; c < colors.Length; c++)
             {
-                Color con = colors[c];
-                con.A = 255;
+                Color pixel = colors[c];
+                pixel.A = 255;
                 for (int i = 0; i < replaceColors.GetLength(0); i++)
                 {
-                    Color con2 = replaceColors[i, 0];
-                    con2.A = 255;
-                    if (con == con2)
+                    Color match = replaceColors[i, 0];
+                    match.A = 255;
+                    if (pixel == match)
                     {
                         Color col = replaceColors[i, 1];
                         col.A = colors[c].A;
