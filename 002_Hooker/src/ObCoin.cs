@@ -63,7 +63,7 @@ namespace Hooker
 
         public bool tangible { get; set; }
 
-        public new COLLISIONMODE collisionMode
+        public COLLISIONMODE collisionMode
         {
             get
             {
